@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace LORNEREX
+{
+    /// <summary>
+    /// The same as EditIconObj. The separate type marks icons as block icons.
+    /// </summary>
+    public class BlockIconObj : EditIconObj
+    {
+    }
+}

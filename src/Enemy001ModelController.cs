@@ -1,0 +1,222 @@
+using UnityEngine;
+using UniRx;
+using UniRx.Triggers;
+
+
+namespace LORNEREX
+{
+//エネミー001 モデルコントローラ
+public class Enemy001ModelController : ModelController
+{
+    /// <summary>
+    /// Colour variants by kind: index 0 is the default and index 1 is WALK_FLOOR.
+    /// </summary>
+    [SerializeField]
+    private Material[] _materials;
+    
+    //kind
+    protected override void Child_SetKind_Enemy( ENEMY_KIND e )
+    {
+        int idx = 0;
+        if( e == ENEMY_KIND.WALK_FLOOR )
+        {
+            idx = 1;
+        }
+        
+        // With a null or too short array, the current materials are kept. For example, a
+        // one-element array with WALK_FLOOR (idx 1) changes nothing.
+        if( _materials == null || _materials.Length <= idx )
+        {
+            return;
+        }
+
+        // Swaps in the chosen material under the "__base_" key.
+        gameObject.ReplaceMaterials( "__base_", _materials[idx] );
+    }
+    
+    //velocity
+    protected override void Child_SetMotionState_VelocityX( float f )
+    {
+        // The signed velocity is passed through, so the animator sees -1 for left and 1 for right.
+        _animator.SetFloat( _hashVelocityXFloat, f );
+    }
+
+    protected override void Child_SetMotionState_VelocityY( float f )
+    {
+        _animator.SetFloat( _hashVelocityYFloat, f );
+    }
+
+    //ground
+    protected override void Child_SetMotionState_Ground( bool b )
+    {
+        _animator.SetBool( _hashIsGroundBool, b );
+    }
+    
+    //motion trigger
+    protected override void Child_SetMotionTrigger( MOTION_TRIGGER e )
+    {
+        //通常
+        if( e == MOTION_TRIGGER.IDLE )
+        {
+            TriggerWithMotionWait( _hashIdleTrigger );
+        }
+        
+        //出現
+        else if( e == MOTION_TRIGGER.APPEAR )
+        {
+            SetMotionState_Face( FACE.FRONT, true );
+
+            TriggerWithMotionWait( _hashAppearTrigger );
+        }
+        
+        //捕まる
+        else if( e == MOTION_TRIGGER.WRAPPED )
+        {
+            TriggerWithMotionWait( _hashWrappedTrigger );
+        }
+        
+        //逃げられそう
+        else if( e == MOTION_TRIGGER.ESCAPE )
+        {
+            TriggerWithMotionWait( _hashEscapeTrigger );
+        }
+        
+        //怒る
+        else if( e == MOTION_TRIGGER.ANGRY )
+        {
+            TriggerWithMotionWait( _hashAngryTrigger );
+        }
+        
+        //ぶわぶわ開始
+        else if( e == MOTION_TRIGGER.BLOW_START )
+        {
+            TriggerWithMotionWait( _hashBlowStartTrigger );
+        }
+        
+        //ぶわぶわ終了待ち
+        else if( e == MOTION_TRIGGER.BLOW_BOUND )
+        {
+            TriggerWithMotionWait( _hashBlowBoundTrigger );
+        }
+        
+        //しょっく
+        else if( e == MOTION_TRIGGER.SHOCK )
+        {
+            TriggerWithMotionWait( _hashShockTrigger );
+        }
+
+        //死亡
+        else if( e == MOTION_TRIGGER.DEATH )
+        {
+            TriggerWithMotionWait( _hashDeathTrigger );
+        }
+        
+        //左折り返し
+        else if( e == MOTION_TRIGGER.TURN_L )
+        {
+            TriggerWithMotionWait( _hashTurnLTrigger );
+        }
+
+        //右折り返し
+        else if( e == MOTION_TRIGGER.TURN_R )
+        {
+            TriggerWithMotionWait( _hashTurnRTrigger );
+        }
+    }
+    
+    //debug update
+    protected override void Child_UpdateDebug()
+    {
+        //通常
+        if( Input.GetKeyDown( KeyCode.Z ) == true )
+        {
+            SetMotionTrigger( MOTION_TRIGGER.IDLE );
+        }
+        
+        //出現
+        if( Input.GetKeyDown( KeyCode.X ) == true )
+        {
+            SetMotionTrigger( MOTION_TRIGGER.APPEAR );
+        }
+        
+        //左右へ移動
+        if( InputManager.Instance.IsNpadPressKey( InputManager.KeyID.LEFT, InputManager.PadID.PAD_1 ) == true )
+        {
+            SetMotionState_VelocityX( -1.0f );
+        }
+        else if( InputManager.Instance.IsNpadPressKey( InputManager.KeyID.RIGHT, InputManager.PadID.PAD_1 ) == true )
+        {
+            SetMotionState_VelocityX( 1.0f );
+        }
+        else
+        {
+            SetMotionState_VelocityX( 0.0f );
+        }
+
+        //ジャンプして空中へ
+        if( InputManager.Instance.IsNpadPressKey( InputManager.KeyID.JUMP, InputManager.PadID.PAD_1 ) == true )
+        {
+            SetMotionState_Ground( false );
+        }
+        else
+        {
+            SetMotionState_Ground( true );
+        }
+
+        //左折り返し
+        if( InputManager.Instance.IsNpadTriggerKey( InputManager.KeyID.L1, InputManager.PadID.PAD_1 ) == true )
+        {
+            SetMotionTrigger( MOTION_TRIGGER.TURN_L );
+        }
+
+        //右折り返し
+        if( InputManager.Instance.IsNpadTriggerKey( InputManager.KeyID.R1, InputManager.PadID.PAD_1 ) == true )
+        {
+            SetMotionTrigger( MOTION_TRIGGER.TURN_R );
+        }
+
+        //捕まる
+        if( InputManager.Instance.IsNpadTriggerKey( InputManager.KeyID.SHOT, InputManager.PadID.PAD_1 ) == true )
+        {
+            SetMotionTrigger( MOTION_TRIGGER.WRAPPED );
+        }
+        
+        //逃げられそう
+        if( InputManager.Instance.IsNpadReleaseKey( InputManager.KeyID.SHOT, InputManager.PadID.PAD_1 ) == true )
+        {
+            SetMotionTrigger( MOTION_TRIGGER.ESCAPE );
+        }
+        
+        //怒る
+        if( Input.GetKeyDown( KeyCode.C ) == true )
+        {
+            SetMotionTrigger( MOTION_TRIGGER.ANGRY );
+        }
+
+        //ぶわぶわ開始
+        if( Input.GetKeyDown( KeyCode.V ) == true )
+        {
+            SetMotionTrigger( MOTION_TRIGGER.BLOW_START );
+        }
+        
+        //ぶわぶわ終了待ち
+        if( Input.GetKeyDown( KeyCode.B ) == true )
+        {
+            SetMotionTrigger( MOTION_TRIGGER.BLOW_BOUND );
+        }
+
+        //しょっく
+        if( Input.GetKeyDown( KeyCode.N ) == true )
+        {
+            SetMotionTrigger( MOTION_TRIGGER.SHOCK );
+        }
+
+        //死亡
+        if( Input.GetKeyDown( KeyCode.M ) == true )
+        {
+            SetMotionTrigger( MOTION_TRIGGER.DEATH );
+        }
+    }
+}//end of class
+
+}//end of namespace

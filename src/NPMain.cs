@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace LORNEREX
+{
+    /// <summary>
+    /// Empty MonoBehaviour.
+    /// </summary>
+    public class NPMain : MonoBehaviour
+    {
+	}
+}

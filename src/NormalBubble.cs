@@ -1,0 +1,9 @@
+namespace LORNEREX
+{
+    /////////////////////////// <summary>
+    /// 通常バブル
+    /// </summary>
+    public class NormalBubble : BubbleBase
+    {
+    }
+}
