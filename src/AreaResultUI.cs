@@ -33,7 +33,7 @@ namespace LORNEREX {
         /// エクステンド画像ギズモ。
         /// </summary>
         [SerializeField]
-        Image[] extendImage = new Image[(int)EXTEND_KIND.MAX];
+        Image[] extendImage = new Image[(int)EXTEND_KIND.NUM];
         /// <summary>
         /// エリアID画像ギズモ。
         /// </summary>
@@ -249,7 +249,7 @@ namespace LORNEREX {
         /// <param name="tf">true＝ON、false＝OFF。</param>
         public void SetExtend(EXTEND_KIND kind, bool tf) {
             // Values at or past MAX are ignored, so extendImage needs MAX entries.
-            if (kind >= EXTEND_KIND.MAX) {
+            if (kind >= EXTEND_KIND.NUM) {
                 return;
             }
             extendImage[(int)kind].enabled = tf;
@@ -376,7 +376,7 @@ namespace LORNEREX {
                 areaNoImg.sprite = GlobalData.Instance.GetAreaNameSprite(areaData.areaID);
             }
             //エクステンド
-            for (EXTEND_KIND e = EXTEND_KIND.E_0; e < EXTEND_KIND.MAX; e++) {
+            for (EXTEND_KIND e = EXTEND_KIND.E_0; e < EXTEND_KIND.NUM; e++) {
                 SetExtend(e, GlobalData.Instance.IsExtendGet(areaData.areaID, e));
             }
 

@@ -46,7 +46,7 @@ namespace LORNEREX {
                 return;
             }
             HiScoreTxt.SetText((GlobalData.Instance) ? GlobalData.Instance.GetHIScore(areaNo).ToString("N0", GlobalData.Instance.GetCulture()) : "0");
-            for (EXTEND_KIND e = EXTEND_KIND.E_0; e < EXTEND_KIND.MAX; e++) {
+            for (EXTEND_KIND e = EXTEND_KIND.E_0; e < EXTEND_KIND.NUM; e++) {
                 // An extend kind with no matching image is skipped. StarImgs, by contrast, must
                 // have no null entries.
                 if (ExtendImgs.Length > (int)e) { 

@@ -44,7 +44,7 @@ namespace LORNEREX
 
 			if (!_board) { return; }
 
-			if (stageData.GetBossKind() != StageBossKind.NONE)
+			if (stageData.GetBossKind() != BOSS_KIND.NONE)
 			{
 				_animator.SetTrigger("areaBossTrigger");
 			}

@@ -12,7 +12,7 @@ namespace LORNEREX {
 		/// </summary>
 		private int dispTime = 10;
 
-		public override void Init(Vector3 pos,bool isSpowner, bool isWrapped, float _lifeTime = 10.0f, EXTEND_KIND _exKind = EXTEND_KIND.E_0) {
+		public override void Init(Vector3 pos,bool isSpowner, bool isWrapped = false, float _lifeTime = 10.0f, EXTEND_KIND _exKind = EXTEND_KIND.E_0) {
 			if (attackObj) {
 				attackObj.SetActive(false);
 			}

@@ -220,14 +220,14 @@ namespace LORNEREX
 				}
 	
 				/// 効果設定
-				if( aura != AURA.NORMAL )
+				if( aura != AURA.DISABLE )
 				{
 					if( _effectBodyAttach != null )
 					{
 						// Choice of body aura variant: LV_2 uses PLAY_ID_2 and LV_1 uses
 						// PLAY_ID_3. Any other non-normal level uses PLAY_ID_3 after FAKE_START
-						// has set _revival, and PLAY_ID_0 otherwise.
-						EffectManager.PLAY_ID play = ( _revival )? EffectManager.PLAY_ID.PLAY_ID_3 : EffectManager.PLAY_ID.PLAY_ID_0;
+						// has set _revival, and PLAY_ID_1 otherwise.
+						EffectManager.PLAY_ID play = ( _revival )? EffectManager.PLAY_ID.PLAY_ID_3 : EffectManager.PLAY_ID.PLAY_ID_1;
 						if( aura == AURA.LV_2 )
 						{
 							play = EffectManager.PLAY_ID.PLAY_ID_2;
@@ -259,8 +259,8 @@ namespace LORNEREX
 
 					// The small explosion plays only when moving from one non-normal level to a
 					// higher one, comparing AURA values by their enum order. Entering an aura from
-					// NORMAL does not explode.
-					if(_aura != AURA.NORMAL && aura > _aura)
+					// DISABLE does not explode.
+					if(_aura != AURA.DISABLE && aura > _aura)
 					{
 						if( _effectBodyAttach != null )
 						{

@@ -741,7 +741,7 @@ public class Boss4Object : BossObject, IPausableObject {
 					isSummon = false;
 					summonInfo = summonList[summonID];
 					// モーション　撃つ2
-					modelCtrl.SetMotionState_Face(summonInfo.pos.x < transform.position.x ? ModelController.FACE.SIDE_L : ModelController.FACE.SIDE_R);
+					modelCtrl.SetMotionState_Face(summonInfo.pos.x < transform.position.x ? ModelController.FACE.LEFT : ModelController.FACE.RIGHT);
 					yield return null;
 					
 					// Waits until the ATTACK1 event spawns the bullet, or until the motion ends
@@ -790,7 +790,7 @@ public class Boss4Object : BossObject, IPausableObject {
 					isSummon = false;
 					summonInfo = summonList[summonID];
 					// モーション　撃つ2
-					modelCtrl.SetMotionState_Face(summonInfo.pos.x < transform.position.x ? ModelController.FACE.SIDE_L : ModelController.FACE.SIDE_R);
+					modelCtrl.SetMotionState_Face(summonInfo.pos.x < transform.position.x ? ModelController.FACE.LEFT : ModelController.FACE.RIGHT);
 					yield return null;
 					
 					while( !isSummon &&
@@ -834,7 +834,7 @@ public class Boss4Object : BossObject, IPausableObject {
 					isSummon		= false;
 					summonInfo		= summonList[summonID];
 					// モーション　撃つ1
-					modelCtrl.SetMotionTriggerWithFace(ModelController.MOTION_TRIGGER.POST_ATTACK1, summonInfo.pos.x < transform.position.x ? ModelController.FACE.SIDE_L : ModelController.FACE.SIDE_R);
+					modelCtrl.SetMotionTriggerWithFace(ModelController.MOTION_TRIGGER.POST_ATTACK1, summonInfo.pos.x < transform.position.x ? ModelController.FACE.LEFT : ModelController.FACE.RIGHT);
 					yield return null;
 					
 					while( !isSummon &&

@@ -819,9 +819,9 @@ namespace LORNEREX
                             isShotMot = true;
                             isSummon = false;
                             summonInfo = summonList[summonID];
-                            // The face points toward the side of the target: PARANOIA when the
-                            // target lies left of the boss, WAY_OUT otherwise.
-                            modelCtrl.SetMotionState_Face(summonInfo.pos.x < transform.position.x ? ModelController.FACE.PARANOIA : ModelController.FACE.WAY_OUT);
+                            // The face points toward the side of the target: LEFT when the
+                            // target lies left of the boss, RIGHT otherwise.
+                            modelCtrl.SetMotionState_Face(summonInfo.pos.x < transform.position.x ? ModelController.FACE.LEFT : ModelController.FACE.RIGHT);
                             yield return null;
 
                             // Waits either for the shot event to mark the spawn or for the motion
@@ -876,7 +876,7 @@ namespace LORNEREX
                             isShotMot = true;
                             isSummon = false;
                             summonInfo = summonList[summonID];
-                            modelCtrl.SetMotionState_Face(summonInfo.pos.x < transform.position.x ? ModelController.FACE.PARANOIA : ModelController.FACE.WAY_OUT);
+                            modelCtrl.SetMotionState_Face(summonInfo.pos.x < transform.position.x ? ModelController.FACE.LEFT : ModelController.FACE.RIGHT);
                             yield return null;
 
                             while (isSummon == false && modelCtrl.IsMotionWait())
@@ -928,7 +928,7 @@ namespace LORNEREX
                             isShotMot = true;
                             isSummon = false;
                             summonInfo = summonList[summonID];
-                            modelCtrl.SetMotionTriggerWithFace(ModelController.MOTION_TRIGGER.POST_ATTACK1, summonInfo.pos.x < transform.position.x ? ModelController.FACE.PARANOIA : ModelController.FACE.WAY_OUT);
+                            modelCtrl.SetMotionTriggerWithFace(ModelController.MOTION_TRIGGER.POST_ATTACK1, summonInfo.pos.x < transform.position.x ? ModelController.FACE.LEFT : ModelController.FACE.RIGHT);
                             yield return null;
 
                             while (isSummon == false && modelCtrl.IsMotionWait())

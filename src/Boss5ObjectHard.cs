@@ -1358,7 +1358,7 @@ namespace LORNEREX
                 yield return null;
             }
             modelCtrl.SetMotionTrigger(ModelController.MOTION_TRIGGER.PRE_ATTACK3);
-            modelCtrl.SetMotionState_Face(dir.x > 0 ? ModelController.FACE.FRONT_RIGHT : ModelController.FACE.FRONT_LEFT);
+            modelCtrl.SetMotionState_Face(dir.x > 0 ? ModelController.FACE.HRIGHT : ModelController.FACE.HLEFT);
 
             if (coll2dObj)
             {
@@ -1390,7 +1390,7 @@ namespace LORNEREX
             {
                 yield return null;
             }
-            modelCtrl.SetMotionState_Face(dir.x > 0 ? ModelController.FACE.FRONT_RIGHT : ModelController.FACE.FRONT_LEFT);
+            modelCtrl.SetMotionState_Face(dir.x > 0 ? ModelController.FACE.HRIGHT : ModelController.FACE.HLEFT);
 
             //モーションが終わったらダッシュ速度で常に上下を歩く
             float speed = boundSpeed * GetAngrySpeedRate();
@@ -1462,7 +1462,7 @@ namespace LORNEREX
 
                     AudioManager.Instance.PlaySE("SE38", transform.position.x);
 
-                    modelCtrl.SetMotionState_Face(dir.x > 0 ? ModelController.FACE.FRONT_RIGHT : ModelController.FACE.FRONT_LEFT);
+                    modelCtrl.SetMotionState_Face(dir.x > 0 ? ModelController.FACE.HRIGHT : ModelController.FACE.HLEFT);
 
                     waitTimer = 0.0f;
                     while (waitTimer < 0.1f)

@@ -225,12 +225,12 @@ namespace LORNEREX
 		{
 			if (EffectManager.Instance) {
 				// The old aura effect is always stopped first, so at most one aura effect plays at
-				// a time; LV_0 leaves none.
+				// a time; DISABLE leaves none.
 				if (_effectBody != null) {
 					_effectBody.Stop(true);
 					_effectBody = null;
 				}
-				if (aura != AURA.LV_0) {
+				if (aura != AURA.DISABLE) {
 					if (_effectBodyAttach) {
 						// LV_2 maps to play id 2, LV_1 to 3, and any other level to 1.
 						EffectManager.PLAY_ID play_uid = EffectManager.PLAY_ID.PLAY_ID_1;
@@ -247,7 +247,7 @@ namespace LORNEREX
 					}
 					// A burst plays only when the level rises from a non-zero level, not on the
 					// first aura.
-					if (_aura != AURA.LV_0 && aura > _aura) {
+					if (_aura != AURA.DISABLE && aura > _aura) {
 						if (_effectBodyAttach) {
 							EffectObject eff = EffectManager.Instance.Play(EffectManager.EFFECT_ID._053_DRUNK_EXPLOSION_S, EffectManager.PLAY_ID.PLAY_ID_1, Vector3.zero, Vector3.zero, Vector3.one);
 							if (eff != null) {

@@ -52,7 +52,7 @@ namespace LORNEREX
         protected GameObject hitCollObj = null;
 
         [SerializeField]
-        protected CharaParam param = null;
+        protected CharaParam param = default;
 
         protected float waitTimer = 0f;
 
@@ -116,7 +116,7 @@ namespace LORNEREX
 
 
         // 死亡時に出現する果物の種類(仮)
-        private FOOD_KIND foodKind = FOOD_KIND.CHERRY;
+        private FOOD_KIND foodKind = FOOD_KIND.BANANA;
         private struct foodStatus
         {
             public FOOD_KIND kind;
@@ -337,7 +337,7 @@ namespace LORNEREX
         }
 
         public void SetSpeedDownRate(float rate) { param.speedDownRate = rate; }
-        private void SetSpeedDownRate()
+        protected void SetSpeedDownRate()
         {
             SetSpeedDownRate(PlayerManager.Instance.GetSpeedDownRate());
         }
@@ -603,10 +603,10 @@ namespace LORNEREX
 
         protected bool IsMotionWait()
         {
-            // Only a blocking wait counts. A wait on NONE or IDLE must not freeze the boss, or it
+            // Only a blocking wait counts. A wait on NULL or IDLE must not freeze the boss, or it
             // would stall in ACT_WAIT and RELEASE.
             return modelCtrl && modelCtrl.isActiveAndEnabled && modelCtrl.IsMotionWait() &&
-                modelCtrl.GetMotionWaitTrigger() != ModelController.MOTION_TRIGGER.NONE &&
+                modelCtrl.GetMotionWaitTrigger() != ModelController.MOTION_TRIGGER.NULL &&
                 modelCtrl.GetMotionWaitTrigger() != ModelController.MOTION_TRIGGER.IDLE;
         }
 
@@ -666,13 +666,13 @@ namespace LORNEREX
             {
                 case STAGE_CLEAR_RANK.S:
                     // Rank S gives the next food kind up, rank B the next one down, and other
-                    // ranks the set kind. Both are clamped between CHERRY and DIAMOND, so this
+                    // ranks the set kind. Both are clamped between BANANA and DIAMOND, so this
                     // depends on the enum order of FOOD_KIND.
                     if (bossFoodKind >= FOOD_KIND.DIAMOND) return bossFoodKind;
                     return (bossFoodKind + 1);
 
                 case STAGE_CLEAR_RANK.B:
-                    if (bossFoodKind <= FOOD_KIND.CHERRY) return bossFoodKind;
+                    if (bossFoodKind <= FOOD_KIND.BANANA) return bossFoodKind;
                     return (bossFoodKind - 1);
 
                 default:
@@ -871,11 +871,11 @@ namespace LORNEREX
             {
                 if (_isLeft)
                 {
-                    modelCtrl.SetMotionState_Face(ModelController.FACE.LEFT_HALF);
+                    modelCtrl.SetMotionState_Face(ModelController.FACE.HLEFT);
                 }
                 else
                 {
-                    modelCtrl.SetMotionState_Face(ModelController.FACE.RIGHT_HALF);
+                    modelCtrl.SetMotionState_Face(ModelController.FACE.HRIGHT);
                 }
             }
             else
@@ -1286,10 +1286,10 @@ namespace LORNEREX
 
         public void Breaked(Vector2 dir, int cnt, bool isWall)
         {
-            // The break count picks the food kind by enum order. Counts at MAX or above become
+            // The break count picks the food kind by enum order. Counts at NUM or above become
             // DIAMOND. foodKind is not read anywhere in this file.
             foodKind = (FOOD_KIND)cnt;
-            if (foodKind >= FOOD_KIND.MAX) foodKind = FOOD_KIND.DIAMOND;
+            if (foodKind >= FOOD_KIND.NUM) foodKind = FOOD_KIND.DIAMOND;
 
             // 捕獲中の死亡処理
             if (isCapturedBubble)

@@ -3,7 +3,7 @@ using UnityEngine;
 namespace LORNEREX {
     public class BubbleAttackObj : MonoBehaviour {
 		[SerializeField]
-		private DEATH_KIND deathKind = DEATH_KIND.NONE;
+		private DEATH_KIND deathKind = DEATH_KIND.NUM;
 
 		private float scale = 0f;
 

@@ -211,7 +211,7 @@ namespace LORNEREX {
         /// Resets every per-use field because instances are reused. The push child stays off here,
         /// and UpdateProc turns it on and grows it over pushWait.
         /// </summary>
-        virtual public void Init( Vector3 pos, bool isSpowner, bool isWrapped, float _lifeTime = 10, EXTEND_KIND _exKind = EXTEND_KIND.E_0 ) {
+        virtual public void Init( Vector3 pos, bool isSpowner, bool isWrapped = false, float _lifeTime = 10, EXTEND_KIND _exKind = EXTEND_KIND.E_0 ) {
             transform.position = pos;
             lifeTimer = 0;
             breakLinkCnt = -1;

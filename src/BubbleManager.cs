@@ -122,11 +122,11 @@ namespace LORNEREX
         /////////////////////////// <summary>
         /// 全バブルを終了
         /// </summary>
-        public void BreakAllBubble(bool isBreak = false, bool isCaptureOnly = false)
+        public void BreakAllBubble(bool isEffect = false, bool isOneDestroy = false)
         {
             foreach (var bubble in bubbles)
             {
-                bubble.BubbleEnd(isBreak, isCaptureOnly, false);
+                bubble.BubbleEnd(isEffect, isOneDestroy, false);
             }
         }
 

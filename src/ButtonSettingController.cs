@@ -148,7 +148,7 @@ namespace LORNEREX
             // then editing ends.
             if (isButtonEdit)
             {
-                if(padType == InputManager.PadType.KEYBOARD)
+                if(padType == InputManager.PadType.TYPE_KEYBOARD)
                 {
                     KeyCode trigger = InputManager.Instance.GetKeyBoardTriggerKey(padID);
 
@@ -288,7 +288,7 @@ namespace LORNEREX
 
             InputManager.PadID id = InputManager.Instance.GetControllerType(pad_id);
             padType = InputManager.Instance.GetPadType(id);
-            controllerTypenTxt.SetTextID((padType == InputManager.PadType.KEYBOARD) ? 375 : 374);
+            controllerTypenTxt.SetTextID((padType == InputManager.PadType.TYPE_KEYBOARD) ? 375 : 374);
 
             SetText(); // テキスト表示
             SetIcon(); // アイコン表示
@@ -374,7 +374,7 @@ namespace LORNEREX
 
             // Player 1 can reach END; other players stop at DEFAULT, and both clamp there instead
             // of wrapping.
-            if (player_id == PLAYER_CTRL.PL_CTRL_1)
+            if (player_id == PLAYER_CTRL.PL_1)
             {
                 if (selButton >= BUTTON_KIND.NUM)
                 {
@@ -499,7 +499,7 @@ namespace LORNEREX
                 int imageIndex = GlobalData.Instance.saveData.param.keyconfigSettings[(int)pad_id].GetKeyConfigIndex(padType, ButtonTextIndex + i);
 
                 // Keyboard entries hold KeyCodes; those without an icon keep the sprite they had.
-                if(padType == InputManager.PadType.KEYBOARD
+                if(padType == InputManager.PadType.TYPE_KEYBOARD
                     && !InputManager.Instance.KeyboardIconIndexDic.ContainsKey((KeyCode)imageIndex))
                 {
                     i++;

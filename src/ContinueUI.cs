@@ -163,7 +163,7 @@ namespace LORNEREX
                                 case BUTTON_KIND.GIVEUP:
                                     {
                                         AudioManager.Instance.PlaySE(UI_SE.DECIDE);
-                                        SystemUIManager.Instance.OpenSelectWindow(56, 57, 59, 58, isHideCancelDisp: true);
+                                        SystemUIManager.Instance.OpenSelectWindow(56, 57, 59, 58, isSelectedLeft: true);
                                         // Tells the next frame where the window is hidden to skip
                                         // its input, so the same Enter does not count twice.
                                         isSelect = true;

@@ -24,15 +24,15 @@ namespace LORNEREX
 		/// One entry per player slot, indexed by PLAYER_CTRL; the four X offsets spread the models
 		/// left to right and the Y angles turn each one slightly toward the centre.
 		/// </summary>
-		private float[] EntryModelPosXTable = new float[(int)PLAYER_CTRL.MAX_NUM] { -24.61f, -8.00f, 8.15f, 24.70f };
-		private float[] EntryModelRotYTable = new float[(int)PLAYER_CTRL.MAX_NUM] { -15.00f, -5.00f, 7.60f, 18.55f };
+		private float[] EntryModelPosXTable = new float[(int)PLAYER_CTRL.NUM] { -24.61f, -8.00f, 8.15f, 24.70f };
+		private float[] EntryModelRotYTable = new float[(int)PLAYER_CTRL.NUM] { -15.00f, -5.00f, 7.60f, 18.55f };
 
 		//登場用ボールは
-		private ModelController[] _entryBubblens = new ModelController[(int)PLAYER_CTRL.MAX_NUM];
+		private ModelController[] _entryBubblens = new ModelController[(int)PLAYER_CTRL.NUM];
 		//登場用プラカード
-		private ModelController[] _entryPlacards = new ModelController[(int)PLAYER_CTRL.MAX_NUM];
+		private ModelController[] _entryPlacards = new ModelController[(int)PLAYER_CTRL.NUM];
 		//それぞれの現在実行している演出状態
-		private ENTRY_ANIMATION[] _eEntryAnimation = new ENTRY_ANIMATION[(int)PLAYER_CTRL.MAX_NUM];
+		private ENTRY_ANIMATION[] _eEntryAnimation = new ENTRY_ANIMATION[(int)PLAYER_CTRL.NUM];
 		//登場演出時のモデルの大きさ
 		private const float EntryModelScale = 3.5f;
 		//通常レイヤー
@@ -79,20 +79,20 @@ namespace LORNEREX
 
 			if (_entryBubblens == null)
 			{
-				_entryBubblens = new ModelController[(int)PLAYER_CTRL.MAX_NUM];
+				_entryBubblens = new ModelController[(int)PLAYER_CTRL.NUM];
 			}
 
 			if (_entryPlacards == null)
 			{
-				_entryPlacards = new ModelController[(int)PLAYER_CTRL.MAX_NUM];
+				_entryPlacards = new ModelController[(int)PLAYER_CTRL.NUM];
 			}
 
 			if (_eEntryAnimation == null)
 			{
-				_eEntryAnimation = new ENTRY_ANIMATION[(int)PLAYER_CTRL.MAX_NUM];
+				_eEntryAnimation = new ENTRY_ANIMATION[(int)PLAYER_CTRL.NUM];
 			}
 
-			for (int i = 0; i < (int)PLAYER_CTRL.MAX_NUM; ++i)
+			for (int i = 0; i < (int)PLAYER_CTRL.NUM; ++i)
 			{
 				if (_entryBubblens[i] == null)
 				{
@@ -205,7 +205,7 @@ namespace LORNEREX
 		{
 			PLAYER_CTRL mdl = GlobalData.Instance.GetPlayerModel(pl);
 			// Steps to the next model and wraps from the last one back to PL_1.
-			if (mdl < PLAYER_CTRL.MAX_NUM-1)
+			if (mdl < PLAYER_CTRL.NUM-1)
 			{
 				++mdl;
 			}
@@ -294,7 +294,7 @@ namespace LORNEREX
 			}
 
 			//登場演出の大きさ変更
-			for (int i = 0; i < (int)PLAYER_CTRL.MAX_NUM; ++i)
+			for (int i = 0; i < (int)PLAYER_CTRL.NUM; ++i)
 			{
 				if (_entryBubblens[i] == null)
 				{
@@ -317,7 +317,7 @@ namespace LORNEREX
 			}
 
 			//登場演出を見ているプレイヤー
-			for (int i = 0; i < (int)PLAYER_CTRL.MAX_NUM; ++i)
+			for (int i = 0; i < (int)PLAYER_CTRL.NUM; ++i)
 			{
 				ENTRY_ANIMATION eAnim = this._eEntryAnimation[i];
 				// Only a player in the ENTRY3 state can turn their model, using the pad with their

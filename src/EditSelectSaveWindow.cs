@@ -18,7 +18,7 @@ namespace LORNEREX
 			NUM,
 		}
 		[SerializeField] WINDOW_TYPE		windowType	= WINDOW_TYPE.NONE;
-		[SerializeField] EditIconData.ICON_KIND objKind = EditIconData.ICON_KIND.TILE;
+		[SerializeField] EditIconData.ICON_KIND objKind = EditIconData.ICON_KIND.SAVE;
 
 		[SerializeField] GameObject contentPrefab = null;
 		[SerializeField] GameObject contentBase = null;
@@ -134,11 +134,10 @@ namespace LORNEREX
 		// Update	:
 		private void Update()
 		{
-			if (cursorTrans)
+			// With no icons the cursor is left to the empty-list check further down.
+			if (cursorTrans && iconList.Count > 0)
 			{
 				cursorTrans.localScale = Vector3.one;
-				// This runs before the empty-list check further down, so an empty iconList would
-				// throw here.
 				cursorTrans.position = iconList[selIdx].GetComponent<RectTransform>().position;
 				cursorTrans.sizeDelta = iconList[selIdx].GetComponent<RectTransform>().sizeDelta;
 			}

@@ -524,7 +524,7 @@ namespace LORNEREX
             SystemUIManager.Instance.SetConnectingDisp(false);
 
             // エラーウィンドウのはい選択を待つ
-            while (SystemUIManager.Instance.GetErrorDecideState() == ErrorWindowCtrl.ErrorDecide.None)
+            while (SystemUIManager.Instance.GetErrorDecideState() == ErrorWindowUI.DECIDE_STATE.NONE)
             {
                 yield return null;
             }

@@ -371,6 +371,9 @@ namespace LORNEREX {
         public EffectObject Play(EFFECT_ID effectID, Vector3 localPosition, PLAY_ID playID = PLAY_ID.PLAY_ID_1, bool loose = false) {
             return Play(effectID, playID, localPosition, Vector3.zero, Vector3.one, loose);
         }
+        public EffectObject Play(EFFECT_ID effectID, PLAY_ID playID, Vector3 localPosition, bool loose = false) {
+            return Play(effectID, localPosition, playID, loose);
+        }
         /// <summary>
         /// Transforms are set in local space, relative to the pool parent passed in AddPool (this
         /// manager's transform). The loose parameter is accepted but not used in this body.

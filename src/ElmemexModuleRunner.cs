@@ -106,16 +106,16 @@ namespace LORNEREX
             _atomSource.player.SetVolume(0.0f);
 
             ElmemexModuleImporter.initGameSetting();
-            if (GlobalData.Instance.GetLanguage() == Language.JPN)
+            if (GlobalData.Instance.GetLanguage() == LANGUAGE.JPN)
             {
-                ElmemexModuleImporter.addGameSetting(ElmemexModuleImporter.GameSetting_Language.gt_Language_Japanese);
+                ElmemexModuleImporter.addGameSetting((int)ElmemexModuleImporter.DIPSW.DipSW_Japanese);
             }
             else
             {
-                ElmemexModuleImporter.addGameSetting(ElmemexModuleImporter.GameSetting_Language.gt_Language_English);
+                ElmemexModuleImporter.addGameSetting((int)ElmemexModuleImporter.DIPSW.DipSW_English);
             }
             ElmemexModuleImporter.addGameSetting(ElmemexModuleImporter.GameSetting_Continue.gt_Continue_Infinite);
-            ElmemexModuleImporter.addGameSetting(ElmemexModuleImporter.GameSetting_Player.gt_Player_1P);
+            ElmemexModuleImporter.addGameSetting((int)ElmemexModuleImporter.DIPSW.DipSW_Life_1);
             ElmemexModuleImporter.addGameSetting(ElmemexModuleImporter.GameSetting_Bullet.gt_Bullet_Infinite);
             ElmemexModuleImporter.addGameSetting(ElmemexModuleImporter.GameSetting_Round.gt_Round_2);
             // Settings take effect only after reflectGameSetting, so every addGameSetting call
@@ -125,7 +125,7 @@ namespace LORNEREX
             // Baseline clear state taken before the first frame. Only a change seen later in
             // Update unlocks the trophy, so a save that was already cleared does not award it
             // again.
-            _oldAllClear = ElmemexModuleImporter.getAchievementStatus((uint)ElmemexModuleImporter.Achievement.Cid_AchiveEpilogue) | ElmemexModuleImporter.getAchievementStatus((uint)ElmemexModuleImporter.Achievement.Cid_AchiveRoundAll);
+            _oldAllClear = ElmemexModuleImporter.getAchievementStatus((uint)ElmemexModuleImporter.BUBBLEBOBBLE_achievement.ACHIEVEMENT_ALLCLEAR_NORMALMODE) | ElmemexModuleImporter.getAchievementStatus((uint)ElmemexModuleImporter.BUBBLEBOBBLE_achievement.ACHIEVEMENT_ALLCLEAR_SPECIALMODE);
 
             PadID_1p = InputManager.PadID.PAD_1;
             // PadID.NUM means player two has no pad yet. Update assigns the first other pad that
@@ -242,14 +242,14 @@ namespace LORNEREX
             if (_input)
             {
                 var padType = InputManager.Instance.GetPadType(InputManager.Instance.GetControllerType(InputManager.PadID.PAD_1));
-                if(GlobalData.Instance.saveData.param.keyboardMultiOnOff && padType == InputManager.PadType.Keyboard){
+                if(GlobalData.Instance.saveData.param.keyboardMultiOnOff && padType == InputManager.PadType.TYPE_KEYBOARD){
                     InputKeyUpdate();
                 }else{
                     if(PadID_2p == InputManager.PadID.NUM){
                         // If a player controller slot for player two or above is claimed this
                         // frame, the whole Update is skipped, including emulation, rendering and
                         // audio.
-                        for(PLAYER_CTRL plc = PLAYER_CTRL.PL_2; plc < PLAYER_CTRL.MAX; plc+=1){
+                        for(PLAYER_CTRL plc = PLAYER_CTRL.PL_2; plc < PLAYER_CTRL.NUM; plc+=1){
                             if(InputManager.Instance.SetPlayerController(plc, false)){
                                 return;
                             }
@@ -392,7 +392,7 @@ namespace LORNEREX
                 }
             }
 
-            var newAllClear = ElmemexModuleImporter.getAchievementStatus((uint)ElmemexModuleImporter.Achievement.Cid_AchiveEpilogue) | ElmemexModuleImporter.getAchievementStatus((uint)ElmemexModuleImporter.Achievement.Cid_AchiveRoundAll);
+            var newAllClear = ElmemexModuleImporter.getAchievementStatus((uint)ElmemexModuleImporter.BUBBLEBOBBLE_achievement.ACHIEVEMENT_ALLCLEAR_NORMALMODE) | ElmemexModuleImporter.getAchievementStatus((uint)ElmemexModuleImporter.BUBBLEBOBBLE_achievement.ACHIEVEMENT_ALLCLEAR_SPECIALMODE);
             // Any change in the combined flag unlocks the trophy, not only a change from false to
             // true.
             if(_oldAllClear != newAllClear){

@@ -17,12 +17,12 @@ namespace LORNEREX
         /// </summary>
         protected override void Move()
         {
-            // On hitting a wall within 0.5 the enemy flips direction and plays the turn motion for
-            // its old side.
+            // On hitting a wall within 0.5 the enemy flips direction and plays the hit motion for
+            // the wall it hit.
             if (IsWall(0.5f))
             {
                 SetTurn(isLeft ? false : true, true, true);
-                modelCtrl.SetMotionTrigger(isLeft ? ModelController.MOTION_TRIGGER.RIDE_TURN_R : ModelController.MOTION_TRIGGER.RIDE_TURN_L);
+                modelCtrl.SetMotionTrigger(isLeft ? ModelController.MOTION_TRIGGER.HIT_RIGHT : ModelController.MOTION_TRIGGER.HIT_LEFT);
             }
 
             speedX = param.GetWalkSpeed() * (isLeft ? -1 : 1);

@@ -150,7 +150,7 @@ namespace LORNEREX
             }
 
             // 怯んでいるときは攻撃しない
-            if (modelCtrl.GetFace() == ModelController.FACE.MAD)
+            if (modelCtrl.GetFace() == ModelController.FACE.FRONT)
             {
                 TurnNearPlayer(true);
                 return;

@@ -144,8 +144,9 @@ namespace LORNEREX
                 //モーションセット
                 if (shotPreTimer <= 0)
                 {
-                    // At the end of the windup the PRE_SHOT motion plays and a new delay is set.
-                    modelCtrl.SetMotionTrigger(isLeft ? ModelController.MOTION_TRIGGER.PRE_SHOT_L : ModelController.MOTION_TRIGGER.PRE_SHOT_R);
+                    // At the end of the windup the throw motion (ATTACK1/ATTACK3) plays and a new
+                    // delay is set.
+                    modelCtrl.SetMotionTrigger(isLeft ? ModelController.MOTION_TRIGGER.ATTACK1 : ModelController.MOTION_TRIGGER.ATTACK3);
                     shotPreTimer = 0;
                     isShotPreWait = false;
                     // ディレイをセット
@@ -155,10 +156,10 @@ namespace LORNEREX
             }
             else
             {
-                // Faces the nearest player before the SHOT motion, and the windup begins on the
+                // Faces the nearest player before the windup motion, and the windup begins on the
                 // same frame.
                 SetLeftNearPlayer();
-                modelCtrl.SetMotionTrigger(isLeft ? ModelController.MOTION_TRIGGER.SHOT_L : ModelController.MOTION_TRIGGER.SHOT_R);
+                modelCtrl.SetMotionTrigger(isLeft ? ModelController.MOTION_TRIGGER.PRE_ATTACK1 : ModelController.MOTION_TRIGGER.PRE_ATTACK3);
 
                 // 攻撃前モーション開始
                 SetShotPreWait();

@@ -141,7 +141,7 @@ namespace LORNEREX
 			return num;
 		}
 		//エネミーの生成
-		public EnemyObject CreateEnemy(Vector3 pos, ENEMY_KIND kind, bool isLeft, float startWait, bool isFood = false)
+		public EnemyObject CreateEnemy(Vector3 pos, ENEMY_KIND kind, bool isLeft, float startWait = 0.0f, bool isFood = false)
 		{
 			if(!enemyPrefabs)
 			{
@@ -215,12 +215,12 @@ namespace LORNEREX
 			isDestroyedEnemys = (enemys.Count - skullCnt) <= 0;
 		}
 		//エネミーを一斉に消す
-		public void DestroyAllEnemy(bool isCaptured = true)
+		public void DestroyAllEnemy(bool isClear = true)
 		{
 			// Walks backwards because DestroyEnemy removes items from the list.
 			for(int i = enemys.Count - 1; i >= 0; i--)
 			{
-				DestroyEnemy(enemys[i], isCaptured);
+				DestroyEnemy(enemys[i], isClear);
 			}
 		}
 		//出現しているエネミーキャラをすべて倒す

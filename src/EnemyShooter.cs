@@ -4,7 +4,7 @@ using UnityEngine;
 namespace LORNEREX
 {
     /// <summary>
-    /// Shoots from the ground when the model's face is not NORMAL; isWalk switches idle behaviour
+    /// Shoots from the ground when the model's face is not FRONT; isWalk switches idle behaviour
     /// from turning toward the player to floor walking.
     /// </summary>
     public class EnemyShooter : EnemyObject
@@ -75,7 +75,7 @@ namespace LORNEREX
                 speedX = 0f;
                 if (!IsShotEndWait() && !IsShotWait() && !IsShotPreWait())
                 {
-                    if (modelCtrl.GetFace() != ModelController.FACE.NORMAL)
+                    if (modelCtrl.GetFace() != ModelController.FACE.FRONT)
                     {
                         if (!isWalk)
                         {
@@ -108,9 +108,9 @@ namespace LORNEREX
         /// </summary>
         protected override void Shot()
         {
-            // With a NORMAL face the enemy never shoots; a walking shooter turns only when no turn
+            // With a FRONT face the enemy never shoots; a walking shooter turns only when no turn
             // is in progress.
-            if (modelCtrl.GetFace() == ModelController.FACE.NORMAL)
+            if (modelCtrl.GetFace() == ModelController.FACE.FRONT)
             {
                 if (!isWalk || !IsTurnWait())
                 {

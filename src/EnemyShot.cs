@@ -21,7 +21,7 @@ namespace LORNEREX
         }
 
         // 初期化
-        public virtual void Init(GameObject shooter, Vector3 pos, Vector2 shotDir, BULLET_KIND _modelKind, ModelController parentModel, float size = 1.0f, float coliSize = 1.0f)
+        public virtual void Init(GameObject shooter, Vector3 pos, Vector2 shotDir, BULLET_KIND _modelKind, ModelController parentModel = null, float size = 1.0f, float coliSize = 1.0f)
         {
             base.Init(shooter, pos, shotDir, _modelKind, parentModel);
         }

@@ -5,7 +5,7 @@ namespace LORNEREX
     public class EnemyShotTooth : EnemyShot
     {
         // 初期化
-        public override void Init(GameObject shooter, Vector3 pos, Vector2 shotDir, BULLET_KIND _modelKind, ModelController parentModel, float mdlSize = 2.0f, float coliSize = 1.0f)
+        public override void Init(GameObject shooter, Vector3 pos, Vector2 shotDir, BULLET_KIND _modelKind, ModelController parentModel = null, float mdlSize = 2.0f, float coliSize = 1.0f)
         {
             // The sound-effect flag is reset because pooled shots keep state from their last use.
             callSE = false;

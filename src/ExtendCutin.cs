@@ -68,7 +68,7 @@ namespace LORNEREX
 			return true;
 		}
 
-		public void Disappear(bool immediate)
+		public void Disappear(bool immediate = false)
 		{
 			if (gameObject.activeSelf)
 			{

@@ -1056,7 +1056,7 @@ namespace LORNEREX
                     for (int i = 0; i < saveData.param.editImageStatus.Length; i++)
                     {
                         //NEW 及び、解放済みなら NEW にする
-                        if (saveData.param.editImageStatus[i] == StageEditModeManager.CONTENT_STATUS.NONE
+                        if (saveData.param.editImageStatus[i] == StageEditModeManager.CONTENT_STATUS.NOT_HAVE
                             && IsOpenEditContent(kind, i))
                         {
                             saveData.param.editImageStatus[i] = StageEditModeManager.CONTENT_STATUS.GET;
@@ -1072,7 +1072,7 @@ namespace LORNEREX
                     for (int i = 0; i < saveData.param.editBlockStatus.Length; i++)
                     {
                         //NEW 及び、解放済みなら NEW にする
-                        if (saveData.param.editBlockStatus[i] == StageEditModeManager.CONTENT_STATUS.NONE
+                        if (saveData.param.editBlockStatus[i] == StageEditModeManager.CONTENT_STATUS.NOT_HAVE
                             && IsOpenEditContent(kind, i))
                         {
                             saveData.param.editBlockStatus[i] = StageEditModeManager.CONTENT_STATUS.GET;
@@ -1088,7 +1088,7 @@ namespace LORNEREX
                     for (int i = 0; i < saveData.param.editEnemyStatus.Length; i++)
                     {
                         //NEW 及び、解放済みなら NEW にする
-                        if (saveData.param.editEnemyStatus[i] == StageEditModeManager.CONTENT_STATUS.NONE
+                        if (saveData.param.editEnemyStatus[i] == StageEditModeManager.CONTENT_STATUS.NOT_HAVE
                             && IsOpenEditContent(kind, i))
                         {
                             saveData.param.editEnemyStatus[i] = StageEditModeManager.CONTENT_STATUS.GET;
@@ -2155,7 +2155,7 @@ namespace LORNEREX
             }
         }
 
-        public void ExtendGet(int id, EXTEND_KIND kind, bool tf, int playerNum = 1)
+        public void ExtendGet(int id, EXTEND_KIND kind, bool tf = true, int playerNum = 1)
         {
             for (int i = 0; i < saveData.param.areaStats.Length; i++)
             {
@@ -2243,7 +2243,7 @@ namespace LORNEREX
 		public void SetIsMoviePlay(bool tf, MOVIE_KIND kind)
 		{
             // NUMで入ってきた場合は処理しない
-            if (kind >= MOVIE_KIND.MAX)
+            if (kind >= MOVIE_KIND.NUM)
             {
                 return;
             }
@@ -2258,7 +2258,7 @@ namespace LORNEREX
 		public bool IsMoviePlay(MOVIE_KIND kind)
 		{
             // NUMで入ってきた場合は処理しない
-            if (kind >= MOVIE_KIND.MAX)
+            if (kind >= MOVIE_KIND.NUM)
             {
                 return false;
             }

@@ -1402,7 +1402,7 @@ namespace LORNEREX
 
 		//各プレイヤー毎操作デバイスタイプをセットする（操作をしたデバイスをセットする)
 		//既に登録されている時は何もせずfalseを返す
-		public bool SetPlayerController(PLAYER_CTRL _pl, bool _set_player1p)
+		public bool SetPlayerController(PLAYER_CTRL _pl, bool _set_player1p = false)
 		{
 			int i = (int)_pl + 1;
 

@@ -28,7 +28,7 @@ namespace LORNEREX
 	//	もらうのを禁止にすることでインターフェースを省略できる
 	public interface ICapturedBubble
 	{
-		void Captured( GameObject obj, DIR dir, bool isPlayer, bool isBoss );
+		void Captured( GameObject obj, DIR dir, bool isPlayer = true, bool isBoss = false );
 	}
 
 	// ボタンを押すとバブルを解除するようにするインターフェース
@@ -68,7 +68,7 @@ namespace LORNEREX
 	public interface IHitAttackEnemy
 	{
 		// 敵の攻撃
-		void HitEnemyAttack( Vector2 dir, DEATH_KIND deathKind );
+		void HitEnemyAttack( Vector2 dir, DEATH_KIND deathKind = DEATH_KIND.NORMAL );
 	}
 
 	public interface IHitAttackPlayer

@@ -115,7 +115,7 @@ namespace LORNEREX
 				InputManager.PadType	padType			= InputManager.Instance.GetPadType( InputManager.Instance.GetControllerType( InputManager.PadID.PAD_1 ) );
 				// With multi keyboard enabled and a keyboard on pad 1, W and S move the cursor
 				// instead of repeat up and down.
-				if( GlobalData.Instance.saveData.param.keyboardMultiOnOff && padType == InputManager.PadType.KEYBOARD )
+				if( GlobalData.Instance.saveData.param.keyboardMultiOnOff && padType == InputManager.PadType.TYPE_KEYBOARD )
 				{
 					if( Input.GetKeyDown( KeyCode.W ) ){
 						AudioManager.Instance.PlaySE( UI_SE.MOVE_CURSOR );

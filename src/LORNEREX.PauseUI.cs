@@ -90,7 +90,7 @@ namespace LORNEREX
 			// Stage numbers are shown one-based; 0 when no stage manager exists.
 			int stageNo = StageManager.Instance != null ? StageManager.Instance.GetStageNo() + 1 : 0;
 			if( StageManager.IsExist() ){
-				if( GlobalData.Instance.GetGameMode() == GAME_MODE.NORMAL )	{
+				if( GlobalData.Instance.GetGameMode() == GAME_MODE.BASIC )	{
 					stageTxt.SetActive( true );
 					areaTxt.SetActive( false );
 				}else{

@@ -109,7 +109,7 @@ namespace LORNEREX
 			// Keyboard paging with A and D only while the mini-game pause menu is showing and
 			// multi keyboard is on; otherwise pad left and right.
 			if( elmemexPauseUI && !elmemexPauseUI.IsHide() &&
-				GlobalData.Instance.saveData.param.keyboardMultiOnOff && padType == InputManager.PadType.KEYBOARD )
+				GlobalData.Instance.saveData.param.keyboardMultiOnOff && padType == InputManager.PadType.TYPE_KEYBOARD )
 			{
 				if( InputManager.Instance.IsNpadTriggerKey( InputManager.KeyID.ENTER, InputManager.PadID.PAD_1 ) ){
 					// When isPageEnd is set, Enter and Cancel do nothing; the manual closes only

@@ -606,7 +606,7 @@ public void SetMotionState_Angry( uint i )
 /// <summary>
 /// The face is only stored here. The transform changes on the next unpaused Update.
 /// </summary>
-public void SetMotionState_Face( FACE face, bool immediate )
+public void SetMotionState_Face( FACE face, bool immediate = false )
 {
 	_face = face;
 	_faceImmediate = immediate;
@@ -660,7 +660,7 @@ public void SetMotionTrigger( MOTION_TRIGGER e )
 /// The face is set before the trigger so subclasses handling the trigger already see the new
 /// facing.
 /// </summary>
-public void SetMotionTriggerWithFace( MOTION_TRIGGER e, FACE face, bool immediate )
+public void SetMotionTriggerWithFace( MOTION_TRIGGER e, FACE face, bool immediate = false )
 {
 	SetMotionState_Face( face, immediate );
 	SetMotionTrigger( e );

@@ -27,7 +27,7 @@ namespace LORNEREX
         /// </summary>
         private int _n;
 
-        public ObjectPool(T prefab, PoolableObject.ActivateMode activateMode, Transform parent, int reserve)
+        public ObjectPool(T prefab, PoolableObject.ActivateMode activateMode, Transform parent, int reserve = 0)
         {
             _prefab = prefab;
             _activateMode = activateMode;

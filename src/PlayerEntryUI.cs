@@ -60,7 +60,7 @@ namespace LORNEREX
 		void SetNameSprite(PLAYER_CTRL pl,PLAYER_CTRL name)
 		{
 			// Guards the nameImg and per-language arrays against out-of-range players or models.
-			if (pl >= PLAYER_CTRL.PL_MAX || name >= PLAYER_CTRL.PL_MAX)
+			if (pl >= PLAYER_CTRL.NUM || name >= PLAYER_CTRL.NUM)
 				return;
 
 			switch (name)
@@ -137,7 +137,7 @@ namespace LORNEREX
 			// Entry data is reset before the loop so SetPlayerEntry and GetPlayerModel read fresh
 			// values.
 			GlobalData.Instance.InitPlayerEntry();
-			for (PLAYER_CTRL pl = PLAYER_CTRL.PL_1; pl < PLAYER_CTRL.PL_MAX; pl++)
+			for (PLAYER_CTRL pl = PLAYER_CTRL.PL_1; pl < PLAYER_CTRL.NUM; pl++)
 			{
 				dispPlayerStatus[(int)pl].Init();
 
@@ -227,7 +227,7 @@ namespace LORNEREX
 			}
 
 			// 1P操作プレイヤー以外チェック
-			for (PLAYER_CTRL pl = PLAYER_CTRL.PL_2; pl < PLAYER_CTRL.PL_MAX; pl++)
+			for (PLAYER_CTRL pl = PLAYER_CTRL.PL_2; pl < PLAYER_CTRL.NUM; pl++)
 			{
 				// A pad claiming players 2 to 4 uses up the frame, so that press is not also read
 				// as an entry.
@@ -533,7 +533,7 @@ namespace LORNEREX
 								}
 
 								// プレイヤーのモデル演出オフ
-								for (PLAYER_CTRL i = PLAYER_CTRL.PL_1; i < PLAYER_CTRL.PL_MAX; i++)
+								for (PLAYER_CTRL i = PLAYER_CTRL.PL_1; i < PLAYER_CTRL.NUM; i++)
 								{
 									if (IsStageEditor())
 									{
@@ -572,7 +572,7 @@ namespace LORNEREX
 			}
 			else
 			{
-				for (PLAYER_CTRL i = PLAYER_CTRL.PL_1; i < PLAYER_CTRL.PL_MAX; i++)
+				for (PLAYER_CTRL i = PLAYER_CTRL.PL_1; i < PLAYER_CTRL.NUM; i++)
 				{
 					// プレイヤーのモデル演出
 					Singleton<WorldUIManager>.Instance.SetEntryPlayerAnim(i, SceneWorld.ENTRY_ANIMATION.HIDE);
@@ -673,7 +673,7 @@ namespace LORNEREX
 		// スキル一覧表示全員
 		void SetSkillDispAll()
 		{
-			for (PLAYER_CTRL pl = PLAYER_CTRL.PL_1; pl < PLAYER_CTRL.PL_MAX; pl++)
+			for (PLAYER_CTRL pl = PLAYER_CTRL.PL_1; pl < PLAYER_CTRL.NUM; pl++)
 			{
 				SetSkillDisp(pl);
 			}
@@ -730,7 +730,7 @@ namespace LORNEREX
 				return false;
 			}
 
-			for (PLAYER_CTRL pl = PLAYER_CTRL.PL_1; pl < PLAYER_CTRL.PL_MAX; pl++)
+			for (PLAYER_CTRL pl = PLAYER_CTRL.PL_1; pl < PLAYER_CTRL.NUM; pl++)
 			{
 				// Unjoined players are skipped, so one ready player 1 on their own is enough.
 				if (GlobalData.Instance.GetPlayerEntry(pl) == true

@@ -76,10 +76,10 @@ namespace LORNEREX{
         }
 
         /// <summary>プレイヤーの復活フラグセット</summary>
-        /// <param name="tf">復活フラグ</param>
-        public void AllPlayerResurrection(bool tf=true){
+        /// <param name="isProduction">復活フラグ</param>
+        public void AllPlayerResurrection(bool isProduction=true){
             foreach(PlayerObject pl in players){
-                pl.SetResurrection(tf);
+                pl.SetResurrection(isProduction);
             }
         }
         /// <summary>プレイヤー全員消す</summary>

@@ -1199,7 +1199,7 @@ public class PlayerObject : MonoBehaviour, IHitAttack, IHitAttackEnemy, IRelease
 			// scale.
 			spikes.localRotation = Quaternion.Euler(0, tf ? 180 : 0, 0);
 		}
-		modelCtrl.SetMotionState_Face(isLeft?ModelController.FACE.BACK: ModelController.FACE.FRONT);
+		modelCtrl.SetMotionState_Face(isLeft?ModelController.FACE.LEFT: ModelController.FACE.RIGHT);
 		return ret;
 	}
 

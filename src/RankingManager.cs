@@ -197,7 +197,7 @@ namespace LORNEREX
         }
         public float GetRatio()
         {
-            return 0.0f;
+            return _ratio;
         }
         /// <summary>
         /// Values follow area ID order, Normal and Hard alternating, so Area1Hard is 2 and
@@ -380,7 +380,7 @@ namespace LORNEREX
             AudioManager.Instance.PlaySE(UI_SE.WINDOW_OPEN);
             Singleton<SystemUIManager>.Instance.OpenErrorWindow(212, ErrorTextID, 160, TMPro.TextAlignmentOptions.Center);
             Singleton<SystemUIManager>.Instance.SetConnectingDisp(false);
-            while (Singleton<SystemUIManager>.Instance.GetErrorDecideState() == SystemUIManager.ErrorDecideState.Non)
+            while (Singleton<SystemUIManager>.Instance.GetErrorDecideState() == ErrorWindowUI.DECIDE_STATE.NONE)
             {
                 yield return null;
             }
@@ -537,7 +537,7 @@ namespace LORNEREX
                 AudioManager.Instance.PlaySE(UI_SE.WINDOW_OPEN);
                 Singleton<SystemUIManager>.Instance.OpenErrorWindow(212, 274/*新しいハイスコアを登録しました*/
                                                                     , 160, TMPro.TextAlignmentOptions.Center);
-                while (Singleton<SystemUIManager>.Instance.GetErrorDecideState() == SystemUIManager.ErrorDecideState.Non)
+                while (Singleton<SystemUIManager>.Instance.GetErrorDecideState() == ErrorWindowUI.DECIDE_STATE.NONE)
                 {
                     yield return null;
                 }
@@ -554,7 +554,7 @@ namespace LORNEREX
             AudioManager.Instance.PlaySE(UI_SE.WINDOW_OPEN);
             Singleton<SystemUIManager>.Instance.OpenErrorWindow(212, ErrorTextID, 160, TMPro.TextAlignmentOptions.Center);
             Singleton<SystemUIManager>.Instance.SetConnectingDisp(false);
-            while (Singleton<SystemUIManager>.Instance.GetErrorDecideState() == SystemUIManager.ErrorDecideState.Non)
+            while (Singleton<SystemUIManager>.Instance.GetErrorDecideState() == ErrorWindowUI.DECIDE_STATE.NONE)
             {
                 yield return null;
             }

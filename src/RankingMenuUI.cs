@@ -60,13 +60,13 @@ namespace LORNEREX
 		bool isHard = false;
 		/// <summary>
 		/// Both challenge buttons open the same area; DesideButton tells them apart by passing
-		/// CHALLENGE2 as the multi flag. ORIGINAL opens area AREA_NUM.
+		/// CHALLENGE2 as the multi flag. ORIGINAL opens the original (arcade) area.
 		/// </summary>
 		readonly System.Collections.Generic.Dictionary<BUTTON_KIND, int> areaIDDic = new System.Collections.Generic.Dictionary<BUTTON_KIND, int>
 		{
-			{ BUTTON_KIND.CHALLENGE1, RankingManager.AREA_ID_SPRINGBOARD_DIVER },
-			{ BUTTON_KIND.CHALLENGE2, RankingManager.AREA_ID_SPRINGBOARD_DIVER },
-			{ BUTTON_KIND.ORIGINAL, RankingManager.AREA_NUM },
+			{ BUTTON_KIND.CHALLENGE1, GameConst.CHALLENGE_AREA_ID },
+			{ BUTTON_KIND.CHALLENGE2, GameConst.CHALLENGE_AREA_ID },
+			{ BUTTON_KIND.ORIGINAL, GameConst.ORIGINAL_AREA_ID },
 			{ BUTTON_KIND.AREA1, 1 },
 			{ BUTTON_KIND.AREA2, 2 },
 			{ BUTTON_KIND.AREA3, 3 },

@@ -210,6 +210,7 @@ namespace LORNEREX
 				rankingInfoMine.Clear(-1);
 				return;
 			}
+			rankMine = (uint)ranking.m_nGlobalRank;
 			rankingInfoMine.SetInfo(ranking, false, true);
 		}
 
@@ -226,8 +227,8 @@ namespace LORNEREX
 				return;
 			}
 
-			// The row is highlighted only when rankMine is above 0, and SetRankingMine always sets
-			// it to 0.
+			// The row is highlighted only when rankMine is above 0, that is, when the player has an
+			// entry.
 			for (int i = 0; i < 100; i++)
 			{
 				if (i < ranking.Length)

@@ -358,10 +358,10 @@ namespace LORNEREX
         }
 
         // 読み込み済みのアセットを検索します（見つからなければnull）
-        public T FindAsset<T>(string assetBundleName, string assetName, bool loose = false) where T : UnityEngine.Object
+        public T FindAsset<T>(string assetBundleName, string assetName, bool isError = false) where T : UnityEngine.Object
         {
             // Keys are stored in lowercase with the bundle path prefix removed, so the name passed
-            // in must be the short path. The loose parameter is unused, and _assets must have been
+            // in must be the short path. The isError parameter is unused, and _assets must have been
             // created by Initialize first.
             assetName = assetName.ToLower();   // キーは小文字で統一
 

@@ -57,7 +57,7 @@ namespace LORNEREX
                     this.Terminate(SceneName.SceneID.SceneStageEditMode);
                     return;
                 }
-                if (GlobalData.Instance.GetGameMode() == GAME_MODE.NORMAL || StageManager.Instance.IsChallengeTraining())
+                if (GlobalData.Instance.GetGameMode() == GAME_MODE.BASIC || StageManager.Instance.IsChallengeTraining())
                 {
                     this.Terminate(SceneName.SceneID.SceneWorld);
                     return;

@@ -138,7 +138,7 @@ namespace LORNEREX
 
                     // Checked each frame, so the key config is refreshed whenever player one's
                     // controller setting applies.
-                    if (InputManager.Instance.SetPlayerController(global::PLAYER_CTRL.PL_1))  // コントローラー１Pを使用する設定にしているなら
+                    if (InputManager.Instance.SetPlayerController(PLAYER_CTRL.PL_1))  // コントローラー１Pを使用する設定にしているなら
                     {
                         GlobalData.Instance.UpdateButtonKeyConfig();  // RBのみのButtonKeyConfigにする
                     }

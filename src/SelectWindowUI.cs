@@ -129,7 +129,7 @@ namespace LORNEREX
 			InputManager.PadType padType = InputManager.Instance.GetPadType(InputManager.Instance.GetControllerType(InputManager.PadID.PAD_1));
 			// With the pause menu open, keyboard multiplayer on, and pad 1 on the keyboard, A or D
 			// toggles the side, read directly from Unity Input instead of the pad direction keys.
-			if (menuUI && !menuUI.IsHide() && GlobalData.Instance.saveData.param.keyboardMultiOnOff && padType == InputManager.PadType.KEYBOARD)
+			if (menuUI && !menuUI.IsHide() && GlobalData.Instance.saveData.param.keyboardMultiOnOff && padType == InputManager.PadType.TYPE_KEYBOARD)
 			{
 				if (InputManager.Instance.IsNpadTriggerKey(InputManager.KeyID.ENTER, InputManager.PadID.PAD_1))
 				{

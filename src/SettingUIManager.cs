@@ -193,7 +193,7 @@ namespace LORNEREX
         }
 
         // モード設定
-        public void SetMode(UI_MODE mode, OPEN_SCENE open)
+        public void SetMode(UI_MODE mode, OPEN_SCENE open = OPEN_SCENE.DEFAULT)
         {
             //シーン更新
             if (open != OPEN_SCENE.DEFAULT)

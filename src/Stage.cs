@@ -27,6 +27,18 @@ namespace LORNEREX
 		SIZE2x28,
 		SIZE4x2,
 		SIZE4x4,
+		SIZE5x5,
+		SIZE6x6,
+		SIZE7x7,
+		SIZE8x8,
+		SIZE9x9,
+		SIZE2x3,
+		SIZE3x2,
+		SIZE4x6,
+		SIZE5x6,
+		SIZE6x9,
+		SIZE9x3,
+		SIZE9x6,
 
 		NUM
 	}

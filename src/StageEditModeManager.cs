@@ -28,6 +28,7 @@ namespace LORNEREX
             GET,            // 取得
             NEW,            // 取得済み(New)
             HAVE,           // 取得済み
+            HIDDEN,         // 非表示
 
             NUM,
         }
@@ -378,7 +379,7 @@ namespace LORNEREX
         /// Working block record for the cell under the cursor. GetEditBlockData fills it and
         /// SetEditData changes it.
         /// </summary>
-        private BlockData blockData = null;
+        private BlockData blockData = default;
 
         private StringBuilder editStatusStr = new StringBuilder(256);
 
@@ -403,7 +404,7 @@ namespace LORNEREX
 
         private BLOCK_EDIT_MODE blockEditMode = BLOCK_EDIT_MODE.SIZE;
 
-        BGM_ID bgmID = BGM_ID.NONE;
+        BGM_ID bgmID = BGM_ID.NUM;
 
         #endregion
 
@@ -471,7 +472,7 @@ namespace LORNEREX
         #region 敵用メニューUI
         [SerializeField] UnityEngine.UI.Text enemyKindTxt = null;
 
-        private ENEMY_KIND enemyKind = ENEMY_KIND.ICE;
+        private ENEMY_KIND enemyKind = ENEMY_KIND.STAND;
 
         [SerializeField] UnityEngine.UI.Text enemyDirTxt = null;
 
@@ -826,11 +827,20 @@ namespace LORNEREX
 
             editStageData = ScriptableObject.CreateInstance<StageData>();
 
-            // Only these two dictionaries are created here. The others used by InitEditData must
-            // already exist before the first load.
+            // Every list and model slot that InitEditData clears is created here, before the first
+            // load. There is one player slot per PLAYER_CTRL and one food slot per reward marker.
             blockList = new Dictionary<Vector3, ModelController>();
+            decoBlockList = new Dictionary<Vector3, ModelController>();
 
             blockDataList = new Dictionary<Vector3, BlockData>();
+
+            enemyModelList = new Dictionary<Vector3, ModelController>();
+            enemyDataList = new Dictionary<Vector3, EnemyInfo>();
+            enemyHUDList = new Dictionary<Vector3, EditEnemyHUD>();
+
+            plModel = new ModelController[(int)PLAYER_CTRL.NUM];
+            plDir = new bool[(int)PLAYER_CTRL.NUM];
+            foodModel = new ModelController[foodPosCursor.Length];
 
             //Button「Edit」or「Workshop」
             menuFrameObj?.SetActive(true);
@@ -925,7 +935,7 @@ namespace LORNEREX
             yield return null;
 
             // Image～Firework Motif までオープン
-            for (EditIconData.ICON_KIND kind = EditIconData.ICON_KIND.IMAGE; kind < EditIconData.ICON_KIND.THEME_BIRTHDAY; ++kind)
+            for (EditIconData.ICON_KIND kind = EditIconData.ICON_KIND.IMAGE; kind < EditIconData.ICON_KIND.NUM; ++kind)
             {
                 // A kind with nothing new returns false and adds no wait.
                 if (Singleton<SystemUIManager>.Instance.OpenEditContent(kind))
@@ -1038,7 +1048,7 @@ namespace LORNEREX
                 data.comment = "こめんと：" + id;
 
                 data.SaveHeader(id);
-                screenShotObj.CaptureScreenShot(id);
+                screenShotObj?.CaptureScreenShot(id);
 
                 SaveStageData(id);
 
@@ -1055,7 +1065,7 @@ namespace LORNEREX
         /// </summary>
         public void SaveWorkshopStageData()
         {
-            screenShotObj.CaptureScreenShot(9999);
+            screenShotObj?.CaptureScreenShot(9999);
             SaveStageData(9999);
         }
 
@@ -1103,9 +1113,9 @@ namespace LORNEREX
             StageData src = ResourceManager.Instance.FindAsset<StageData>("share_stage_editor", "Data/EditStageBase.asset", false);
             if(src) { stageDataBase = UnityEngine.Object.Instantiate(src); }
 
-            // If the base asset is not found, the previous stageDataBase, which may be null, is
-            // used instead.
-            editStageData = stageDataBase;
+            // If the base asset is not found, the previous stageDataBase is used instead; with
+            // none yet, the stage just cleared by the caller is kept.
+            if (stageDataBase) { editStageData = stageDataBase; }
 
             // エディタ初期画像設定
             EditImageData initImageData = Singleton<StageEditModeUIManager>.Instance.GetEditImageData(0);
@@ -1500,9 +1510,12 @@ namespace LORNEREX
             // BGM対応
             editStageData.imageDataID = editImageDataID;
             EditImageData imageData = Singleton<StageEditModeUIManager>.Instance.GetEditImageData(editStageData.imageDataID);
-            // Fails if the stored background id has no image data.
-            editStageData.isHard = imageData.IsHard();
-            editStageData.bgmID = imageData.bgmID;
+            // With no image data for the stored background id, the stored hard flag and BGM stay.
+            if (imageData)
+            {
+                editStageData.isHard = imageData.IsHard();
+                editStageData.bgmID = imageData.bgmID;
+            }
 
             RefreshData();
         }
@@ -2144,7 +2157,7 @@ namespace LORNEREX
             blockDataList[pos] = data;
             DeleteBlock(parentPos, BLOCK_SIZE.SIZE1x1);
 
-            if (size != BLOCK_SIZE.SIZE0 && cusorDataDic.ContainsKey(size))
+            if (size != BLOCK_SIZE.SIZE1x1 && cusorDataDic.ContainsKey(size))
             {
                 for (int x = 0; x < cusorDataDic[size].sizeX; x++)
                 {
@@ -2542,11 +2555,14 @@ namespace LORNEREX
 
             if (!enemyHUDList.ContainsKey(pos))
             {
-                // A null HUD prefab makes this call fail.
+                // A null HUD prefab gives no HUD, and the enemy is kept without one.
                 EditEnemyHUD hud = CreateEnemyHUD();
-                hud.SetDir(isLeft);
-                hud.SetPos(GetHUDPosCharaPos(pos));
-                enemyHUDList.Add(pos, hud);
+                if (hud)
+                {
+                    hud.SetDir(isLeft);
+                    hud.SetPos(GetHUDPosCharaPos(pos));
+                    enemyHUDList.Add(pos, hud);
+                }
             }
             else
             {
@@ -2641,14 +2657,15 @@ namespace LORNEREX
         }
 
         /// <summary>
-        /// Returns all models, clears every dictionary except decoBlockList, destroys the enemy
-        /// HUDs and forgets the background. Run it before any stage load.
+        /// Returns all models, clears every dictionary, destroys the enemy HUDs and forgets the
+        /// background. Run it before any stage load.
         /// </summary>
         private void InitEditData()
         {
             ModelManager.Instance.ReturnAll();
 
             blockList.Clear();
+            decoBlockList.Clear();
             blockDataList.Clear();
 
             enemyModelList.Clear();

@@ -285,10 +285,11 @@ namespace LORNEREX
 
         /// <summary>
         /// Calls Init on each save entry with its position in the table's list, counting from 0.
-        /// For example, the third entry gets 2.
+        /// For example, the third entry gets 2. Without a save table there is nothing to number.
         /// </summary>
         void EditSaveDataListInit()
         {
+            if (editSaveDataTbl == null) return;
             int add = 0;
             foreach (var d in editSaveDataTbl?.GetDataList())
             {
@@ -984,13 +985,14 @@ namespace LORNEREX
 
         /// <summary>
         /// Returns NONE while the entry panel is still visible or closing. Once it is hidden, the
-        /// result is DECIDE or CANSEL, based on the panel's decide flag.
+        /// result is DECIDE or CANSEL, based on the panel's decide flag. Without the panel the
+        /// result is DECIDE, so the players already entered play.
         /// </summary>
         public RESULT GetResultPlayerEntry()
 		{
             if (IsHide(UI_KIND.PLAYER_ENTRY))
 			{
-                if (!playerEntryUI.IsDecide()) return RESULT.CANSEL;
+                if (playerEntryUI && !playerEntryUI.IsDecide()) return RESULT.CANSEL;
                 return RESULT.DECIDE;
             }
             return RESULT.NONE;

@@ -633,14 +633,14 @@ namespace LORNEREX
                         // Sizes cycle in the order the cusorDataDic entries were added, which is
                         // not the enum order.
                         editBlockInfo.size = cusorDataDic.Keys.ToList()[blockSizeID];
-                        if (editBlockInfo.size >= BLOCK_SIZE.EX)
+                        if (editBlockInfo.size >= BLOCK_SIZE.NUM)
                         {
                             editBlockInfo.size = BLOCK_SIZE.SIZE1x1;
                         }
                         break;
                     case BLOCK_EDIT_MODE.KIND:
                         editBlockInfo.kind++;
-                        if (editBlockInfo.kind >= BLOCK_KIND.EX)
+                        if (editBlockInfo.kind >= BLOCK_KIND.NUM)
                         {
                             editBlockInfo.kind = BLOCK_KIND.NORMAL;
                         }

@@ -257,7 +257,7 @@ namespace LORNEREX
 		{
 			for (EXTEND_KIND i = 0; i < EXTEND_KIND.NUM; i++)
 			{
-				if (GlobalData.Instance.GetGameMode() == GAME_MODE.NORMAL)
+				if (GlobalData.Instance.GetGameMode() == GAME_MODE.BASIC)
 				{
 					this.ExtendGet(i, GlobalData.Instance.IsExtendGet(GlobalData.Instance.GetAreaID(), i), anim:false);
 				}
@@ -361,7 +361,7 @@ namespace LORNEREX
 		/// minimum lands at the maximum. Otherwise Y is clamped, with a floor of 2 for bubbles and
 		/// the block bottom at the rounded X for everything else.
 		/// </summary>
-		public Vector3 AdjustStagePos(Vector3 pos, bool isBubble, bool isLoop = false)
+		public Vector3 AdjustStagePos(Vector3 pos, bool isBubble = false, bool isLoop = false)
 		{
 			var x = Mathf.Clamp(pos.x, this.stageMinX, this.stageMaxX);
 			var y = 0.0f;
@@ -934,7 +934,7 @@ namespace LORNEREX
 					{
 						that.SetPause();
 					}
-					else if (GlobalData.Instance.GetGameMode() == GAME_MODE.NORMAL || that.IsChallengeTraining() == true)
+					else if (GlobalData.Instance.GetGameMode() == GAME_MODE.BASIC || that.IsChallengeTraining() == true)
 					{
 						that.SetState(FSM_STATE.CONTINUE);
 					}
@@ -995,7 +995,7 @@ namespace LORNEREX
 				// boss drops its own food using the clear rank.
 				EnemyManager.Instance.DestroyAllEnemy(isClear:true);
 
-					if (GlobalData.Instance.GetGameMode() == GAME_MODE.NORMAL
+					if (GlobalData.Instance.GetGameMode() == GAME_MODE.BASIC
 					|| GlobalData.Instance.GetGameMode() == GAME_MODE.EDITOR
 					|| that.bossObj != null)
 				{
@@ -1070,7 +1070,7 @@ namespace LORNEREX
 					{
 						that.SetPause();
 					}
-					else if (GlobalData.Instance.GetGameMode() == GAME_MODE.NORMAL || (that.IsChallengeTraining() == true))
+					else if (GlobalData.Instance.GetGameMode() == GAME_MODE.BASIC || (that.IsChallengeTraining() == true))
 					{
 						that.SetState(FSM_STATE.CONTINUE);
 					}
@@ -1127,7 +1127,7 @@ namespace LORNEREX
 				// key press returns to the world. The last stage shows results after 2 s. Any
 				// other stage ends and reloads as the next stage. isEnd stops this from firing
 				// twice while the world transition runs.
-				if (GlobalData.Instance.GetGameMode() == GAME_MODE.NORMAL)
+				if (GlobalData.Instance.GetGameMode() == GAME_MODE.BASIC)
 				{
 					if(that.areaData == null || that.areaData.areaID < 0)
 					{
@@ -1153,7 +1153,7 @@ namespace LORNEREX
 							}
 						}
 					}
-					else if (GlobalData.Instance.GetGameMode() == GAME_MODE.NORMAL && PlayerManager.Instance.SetStageClearWait())
+					else if (GlobalData.Instance.GetGameMode() == GAME_MODE.BASIC && PlayerManager.Instance.SetStageClearWait())
 					{
 						// The stage number is advanced inside the callback, after the world-side
 						// end, and only then is the next layout rebuilt.

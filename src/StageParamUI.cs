@@ -35,7 +35,7 @@ namespace LORNEREX {
 
         // プレイヤーの情報(下のスキル周り)
         [SerializeField]
-        private StagePlayerParamUI[] playerInfo = new StagePlayerParamUI[(int)PLAYER_CTRL.MAX];
+        private StagePlayerParamUI[] playerInfo = new StagePlayerParamUI[(int)PLAYER_CTRL.NUM];
 
         // エリアの結果UI
         [SerializeField]
@@ -322,7 +322,7 @@ namespace LORNEREX {
         /// <returns>なし</returns>
         //--------------------
         public void InitSkillParam() {
-            for (PLAYER_CTRL plc = PLAYER_CTRL.PL_1; plc < PLAYER_CTRL.MAX; plc++) {
+            for (PLAYER_CTRL plc = PLAYER_CTRL.PL_1; plc < PLAYER_CTRL.NUM; plc++) {
                 SetPlayerInfoActive(plc);
             }
         }

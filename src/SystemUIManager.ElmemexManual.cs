@@ -12,7 +12,7 @@ namespace LORNEREX
         /// max &gt; 0 overrides the page count. Unlike the play manual, the default here does not
         /// depend on hard-mode status.
         /// </summary>
-        public void OpenElmemexManualUI(int start, int max = 0, bool isPageEnd = false)
+        public void OpenElmemexManualUI(int start = 0, int max = 0, bool isPageEnd = false)
         {
             if (elmemexManualUI)
             {

@@ -12,7 +12,7 @@ namespace LORNEREX
         /// isChallenge picks the manual instance. max &gt; 0 forces the page count. Otherwise the
         /// count depends on whether hard mode is open, so its pages stay hidden until it unlocks.
         /// </summary>
-        public void OpenPlayManualUI(bool isChallenge, int start, int max = 0, bool isPageEnd = false, bool isDispCtrlInfo = false)
+        public void OpenPlayManualUI(bool isChallenge, int start = 0, int max = 0, bool isPageEnd = false, bool isDispCtrlInfo = false)
         {
             if (!isChallenge)
             {

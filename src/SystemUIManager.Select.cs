@@ -12,7 +12,7 @@ namespace LORNEREX
         /// Parameters are text IDs, not literal strings. The decide state is reset before Open, so
         /// a result left over from an earlier dialog cannot be read as this one's answer.
         /// </summary>
-        public void OpenSelectWindow(int titleTxtID, int infoTxtID, int buttonTxtLID, int buttonTxtRID, bool isSelectedLeft)
+        public void OpenSelectWindow(int titleTxtID, int infoTxtID, int buttonTxtLID, int buttonTxtRID, bool isSelectedLeft = true)
         {
             if (selectWindowUI == null)
             {

@@ -9,7 +9,7 @@ namespace LORNEREX
         /////////////////////////// <summary>
         /// 初期化
         /// </summary>
-        public override void Init(Vector3 pos, bool isSpowner, bool isWrapped, float _lifeTime = 10f, EXTEND_KIND _exKind = EXTEND_KIND.E_0)
+        public override void Init(Vector3 pos, bool isSpowner, bool isWrapped = false, float _lifeTime = 10f, EXTEND_KIND _exKind = EXTEND_KIND.E_0)
         {
             // Hides the attack object before the base Init, so a reused bubble does not start with
             // its strike still on.

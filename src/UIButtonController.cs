@@ -38,7 +38,7 @@ namespace LORNEREX
 		/// Without isForce a repeated value is skipped; the cached flag is only updated when an
 		/// active, enabled Animator took the change, so an inactive button keeps its old flag.
 		/// </summary>
-		public void SetEnable (bool tf, bool isForce)
+		public void SetEnable (bool tf, bool isForce = false)
 		{
 			if (!isForce
 				&& isEnable == tf)

@@ -166,6 +166,31 @@ namespace ELMEMEX
             ACHIEVEMENT_LIST_SIZE               = 2             ,   /*!< 配列サイズ */
         }
 
+        /// <summary>
+        /// Interface version passed to CreateGameModule; VER_200 stands for version 2.00.
+        /// </summary>
+        public enum gtVer : int
+        {
+            VER_200                 = 200,
+        }
+
+        /// <summary>
+        /// Settings with no DIPSW value. They are int constants so they go straight to
+        /// addGameSetting, and they carry on DIPSW's numbering from 16.
+        /// </summary>
+        public static class GameSetting_Continue
+        {
+            public const int gt_Continue_Infinite   = 16;       /*!< continue without limit */
+        }
+        public static class GameSetting_Bullet
+        {
+            public const int gt_Bullet_Infinite     = 17;
+        }
+        public static class GameSetting_Round
+        {
+            public const int gt_Round_2             = 18;
+        }
+
         //============================================================
         // 構造体等定義
         //============================================================
