@@ -110,7 +110,7 @@ namespace LORNEREX
                 return;
             }
             _request_finish = true;
-            _upload_finish = true;
+            _upload_finish = result.m_bScoreChanged != 0;
         }
         void DownloadEntriesForUsers(LeaderboardFindResult_t result, bool failure)
         {

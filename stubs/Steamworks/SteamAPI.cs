@@ -15,6 +15,8 @@ namespace Steamworks
 
         public static bool Init()
         {
+            // A new client session reads the user's stats from the file again.
+            SteamUserStats.ClearSession();
             s_initialized = true;
             return true;
         }

@@ -24,6 +24,11 @@ namespace Steamworks
         private static ulong s_statsUser;
         private static UserStats s_stats;
 
+        internal static void ClearSession()
+        {
+            s_stats = null;
+        }
+
         private static UserStats CurrentStats()
         {
             ulong user = SteamLocalUser.SteamID;
