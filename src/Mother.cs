@@ -39,6 +39,8 @@ namespace LORNEREX
 			CreateManager<SystemUIManager>();
 			CreateManager<GameUIManager>();
 			CreateManager<TrophyManager>();
+			// The stage's still for the pause and continue screens is taken by its own camera.
+			new GameObject( "CaptureCamera", typeof( Camera ), typeof( CaptureCamera ) );
 		}
 
 		private static T CreateManager<T>() where T : Component

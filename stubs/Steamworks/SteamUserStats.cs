@@ -2,6 +2,7 @@
 // (written by StoreStats); leaderboards kept in <persistentDataPath>/steam_leaderboards.json (find / create, upload
 // keeping the best or forcing, download global by rank / around the user / friends = the local user / for users).
 using System;
+using System.IO;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
@@ -114,7 +115,9 @@ namespace Steamworks
 
         private static BoardFile LoadBoards()
         {
-            var file = SteamFiles.Read<BoardFile>(BoardsPath) ?? new BoardFile();
+            // Until the first upload the boards are the ones configured for the app on the server.
+            var file = SteamFiles.Read<BoardFile>(BoardsPath)
+                ?? SteamFiles.Read<BoardFile>(Path.Combine(AppContext.BaseDirectory, "steam_app_leaderboards.json")) ?? new BoardFile();
             file.leaderboards ??= new List<Board>();
             file.leaderboards.RemoveAll(b => b == null || string.IsNullOrEmpty(b.name));
             foreach (var board in file.leaderboards)
