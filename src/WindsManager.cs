@@ -35,7 +35,7 @@ namespace LORNEREX
         {
             foreach (var wind in winds)
             {
-                Destroy(wind);
+                Destroy(wind.gameObject);
             }
 
             winds.Clear();
@@ -119,6 +119,12 @@ namespace LORNEREX
                 }
             }
 
+            // Each pooled effect is placed on a wind tile, taking the quarters in turn.
+            for (int i = 0; i < winds.Count; i++)
+            {
+                var wind = winds[i];
+                SetWindData(ref wind);
+            }
         }
 
         /// <summary>
