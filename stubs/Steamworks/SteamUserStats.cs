@@ -1,5 +1,5 @@
 // Stand-in for Steamworks.NET's SteamUserStats: achievements kept per user in <persistentDataPath>/steam_stats.json
-// (written by StoreStats); leaderboards kept in <persistentDataPath>/steam_leaderboards.json (find / create, upload
+// (written by StoreStats); leaderboards kept in <persistentDataPath>/steam_leaderboards.json (find, upload
 // keeping the best or forcing, download global by rank / around the user / friends = the local user / for users).
 using System;
 using System.IO;
@@ -182,31 +182,6 @@ namespace Steamworks
             {
                 m_hSteamLeaderboard = board != null ? HandleOf(board.name) : new SteamLeaderboard_t(0),
                 m_bLeaderboardFound = (byte)(board != null ? 1 : 0),
-            });
-        }
-
-        public static SteamAPICall_t FindOrCreateLeaderboard(string pchLeaderboardName, ELeaderboardSortMethod eLeaderboardSortMethod,
-            ELeaderboardDisplayType eLeaderboardDisplayType)
-        {
-            if (string.IsNullOrEmpty(pchLeaderboardName))
-            {
-                return SteamCallbackQueue.PostCallResult(new LeaderboardFindResult_t());
-            }
-            var file = LoadBoards();
-            if (!file.leaderboards.Any(b => b.name == pchLeaderboardName))
-            {
-                file.leaderboards.Add(new Board
-                {
-                    name = pchLeaderboardName,
-                    sortMethod = eLeaderboardSortMethod,
-                    displayType = eLeaderboardDisplayType,
-                });
-                SteamFiles.Write(BoardsPath, file);
-            }
-            return SteamCallbackQueue.PostCallResult(new LeaderboardFindResult_t
-            {
-                m_hSteamLeaderboard = HandleOf(pchLeaderboardName),
-                m_bLeaderboardFound = 1,
             });
         }
 

@@ -50,11 +50,6 @@ namespace UnityEngine
     {
         private readonly AnimationClip heldClip;
 
-        internal AnimatorClipInfo(AnimationClip clip)
-        {
-            heldClip = clip;
-        }
-
         public AnimationClip clip => heldClip;
     }
 
@@ -70,8 +65,6 @@ namespace UnityEngine
         }
 
         public int fullPathHash => stateHash;
-
-        public int shortNameHash => stateHash;
 
         public float normalizedTime => time;
 
@@ -164,11 +157,6 @@ namespace UnityEngine
             bools[id] = value;
         }
 
-        public bool GetBool(string name)
-        {
-            return GetBool(StringToHash(name));
-        }
-
         // For a trigger: true while it waits to be taken.
         public bool GetBool(int id)
         {
@@ -176,25 +164,10 @@ namespace UnityEngine
             return bools.TryGetValue(id, out bool v) && v;
         }
 
-        public void SetFloat(string name, float value)
-        {
-            SetFloat(StringToHash(name), value);
-        }
-
         public void SetFloat(int id, float value)
         {
             types[id] = AnimatorControllerParameterType.Float;
             floats[id] = value;
-        }
-
-        public float GetFloat(string name)
-        {
-            return GetFloat(StringToHash(name));
-        }
-
-        public float GetFloat(int id)
-        {
-            return floats.TryGetValue(id, out float v) ? v : 0f;
         }
 
         public void SetInteger(string name, int value)
@@ -206,16 +179,6 @@ namespace UnityEngine
         {
             types[id] = AnimatorControllerParameterType.Int;
             ints[id] = value;
-        }
-
-        public int GetInteger(string name)
-        {
-            return GetInteger(StringToHash(name));
-        }
-
-        public int GetInteger(int id)
-        {
-            return ints.TryGetValue(id, out int v) ? v : 0;
         }
 
         public void SetTrigger(string name)

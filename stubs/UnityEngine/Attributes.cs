@@ -67,7 +67,6 @@ namespace UnityEngine
     {
         public string menuName { get; set; }
         public string fileName { get; set; }
-        public int order { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.All, AllowMultiple = false, Inherited = false)]

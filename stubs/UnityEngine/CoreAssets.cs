@@ -31,7 +31,6 @@ namespace UnityEngine
         }
 
         public string text => Encoding.UTF8.GetString(data);
-        public byte[] bytes => data;
     }
 
     public static class Resources
@@ -60,11 +59,6 @@ namespace UnityEngine
             return new TextAsset(Path.GetFileName(path), File.ReadAllBytes(file));
         }
 
-        public static T Load<T>(string path) where T : Object
-        {
-            return Load(path, typeof(T)) as T;
-        }
-
         public static AsyncOperation UnloadUnusedAssets()
         {
             return new AsyncOperation();
@@ -86,19 +80,6 @@ namespace UnityEngine
 
         public string[] GetAllAssetBundles() => dependencies.Keys.ToArray();
         public string[] GetDirectDependencies(string assetBundleName) => dependencies.TryGetValue(assetBundleName, out string[] d) ? d : Array.Empty<string>();
-        public string[] GetAllDependencies(string assetBundleName)
-        {
-            var all = new List<string>();
-            foreach (string d in GetDirectDependencies(assetBundleName))
-            {
-                all.AddRange(GetAllDependencies(d).Where(x => !all.Contains(x)));
-                if (!all.Contains(d))
-                {
-                    all.Add(d);
-                }
-            }
-            return all.ToArray();
-        }
     }
 
     public class AssetBundle : Object
@@ -175,11 +156,6 @@ namespace UnityEngine
                 return new AssetBundleManifest(Encoding.UTF8.GetString(entries[key])) { name = key };
             }
             return new TextAsset(Path.GetFileNameWithoutExtension(key), entries[key]);
-        }
-
-        public T LoadAsset<T>(string name) where T : Object
-        {
-            return LoadAsset(name) as T;
         }
 
         public AssetBundleRequest LoadAssetAsync(string name)

@@ -297,10 +297,6 @@ namespace UnityEngine
     {
     }
 
-    public sealed class WaitForFixedUpdate : YieldInstruction
-    {
-    }
-
     public sealed class WaitForSeconds : YieldInstruction
     {
         internal readonly float seconds;
@@ -319,30 +315,6 @@ namespace UnityEngine
         public virtual void Reset()
         {
         }
-    }
-
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        private readonly float until;
-
-        public WaitForSecondsRealtime(float time)
-        {
-            until = Time.realtimeSinceStartup + time;
-        }
-
-        public override bool keepWaiting => Time.realtimeSinceStartup < until;
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-
-        public WaitUntil(Func<bool> predicate)
-        {
-            this.predicate = predicate;
-        }
-
-        public override bool keepWaiting => !predicate();
     }
 
     public sealed class WaitWhile : CustomYieldInstruction
@@ -453,17 +425,11 @@ namespace UnityEngine
 
     public static class Time
     {
-        private static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
         public static float timeScale { get; set; } = 1.0f;
         public static float unscaledDeltaTime { get; private set; } = StandIn.FrameTime;
         public static float deltaTime => unscaledDeltaTime * timeScale;
-        public static float fixedDeltaTime { get; set; } = StandIn.FrameTime;
-        public static float fixedUnscaledDeltaTime => fixedDeltaTime;
-        public static float smoothDeltaTime => deltaTime;
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static float timeSinceLevelLoad => time;
-        public static float realtimeSinceStartup => (float)clock.Elapsed.TotalSeconds;
         public static int frameCount { get; private set; }
 
         internal static void Advance(float step)

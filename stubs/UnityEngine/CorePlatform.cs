@@ -34,7 +34,6 @@ namespace UnityEngine
         }
 
         public static int targetFrameRate { get; set; } = -1;
-        public static bool isPlaying => true;
 
         public static void Quit()
         {
@@ -76,11 +75,6 @@ namespace UnityEngine
             width = w;
             height = h;
             fullScreenMode = mode;
-        }
-
-        public static void SetResolution(int w, int h, bool full)
-        {
-            SetResolution(w, h, full ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed);
         }
     }
 
@@ -151,7 +145,6 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) => now.Contains(key);
         public static bool GetKeyDown(KeyCode key) => now.Contains(key) && !before.Contains(key);
         public static bool GetKeyUp(KeyCode key) => !now.Contains(key) && before.Contains(key);
-        public static bool anyKey => now.Count > 0;
 
         public static float GetAxis(string axisName)
         {

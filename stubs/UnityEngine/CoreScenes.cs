@@ -21,8 +21,6 @@ namespace UnityEngine.SceneManagement
         internal int handle;
 
         public string name => SceneManager.NameOf(handle);
-        public bool isLoaded => handle > 0 && SceneManager.IsLoaded(handle);
-        public int buildIndex => -1;
 
         public bool IsValid()
         {
@@ -35,8 +33,6 @@ namespace UnityEngine.SceneManagement
             return GameObject.All.Where(g => g.transform.parent == null && g.scene.handle == h).ToArray();
         }
 
-        public static bool operator ==(Scene a, Scene b) => a.handle == b.handle;
-        public static bool operator !=(Scene a, Scene b) => a.handle != b.handle;
         public override bool Equals(object o) => o is Scene s && s.handle == handle;
         public override int GetHashCode() => handle;
     }
@@ -78,23 +74,6 @@ namespace UnityEngine.SceneManagement
             loading = default;
         }
 
-        public static int sceneCount => loaded.Count;
-
-        public static Scene GetActiveScene()
-        {
-            return active;
-        }
-
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (!scene.IsValid())
-            {
-                return false;
-            }
-            active = scene;
-            return true;
-        }
-
         public static Scene GetSceneByName(string name)
         {
             foreach (var pair in loaded)
@@ -134,12 +113,6 @@ namespace UnityEngine.SceneManagement
             sceneLoaded?.Invoke(scene, mode);
         }
 
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
-        {
-            LoadScene(sceneName, mode);
-            return new AsyncOperation();
-        }
-
         public static AsyncOperation UnloadSceneAsync(string sceneName)
         {
             Scene scene = GetSceneByName(sceneName);
@@ -150,11 +123,6 @@ namespace UnityEngine.SceneManagement
             }
             Unload(scene.handle);
             return new AsyncOperation();
-        }
-
-        public static AsyncOperation UnloadSceneAsync(Scene scene)
-        {
-            return UnloadSceneAsync(scene.name);
         }
 
         private static void Unload(int handle)
@@ -231,8 +199,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public virtual bool isDone => true;
-        public float progress => isDone ? 1.0f : 0.0f;
-        public bool allowSceneActivation { get; set; } = true;
     }
 }
 

@@ -68,10 +68,6 @@ namespace UnityEngine
             set { localRotation = Quaternion.Euler(value); }
         }
 
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
-        public Vector3 forward => rotation * Vector3.forward;
-
         public Matrix4x4 localToWorldMatrix => Matrix4x4.TRS(position, rotation, lossyScale);
 
         public Vector3 TransformPoint(Vector3 p)
@@ -92,26 +88,6 @@ namespace UnityEngine
             return b == 0.0f ? 0.0f : a / b;
         }
 
-        public Vector3 TransformDirection(Vector3 d)
-        {
-            return rotation * d;
-        }
-
-        public Vector3 InverseTransformDirection(Vector3 d)
-        {
-            return Quaternion.Inverse(rotation) * d;
-        }
-
-        public void Translate(Vector3 translation, Space relativeTo = Space.Self)
-        {
-            position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
-        }
-
-        public void Translate(float x, float y, float z)
-        {
-            Translate(new Vector3(x, y, z));
-        }
-
         public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
         {
             Quaternion q = Quaternion.Euler(eulers);
@@ -125,11 +101,6 @@ namespace UnityEngine
             }
         }
 
-        public void Rotate(float x, float y, float z)
-        {
-            Rotate(new Vector3(x, y, z));
-        }
-
         public void LookAt(Vector3 worldPosition)
         {
             Vector3 dir = worldPosition - position;
@@ -137,11 +108,6 @@ namespace UnityEngine
             {
                 rotation = Quaternion.LookRotation(dir);
             }
-        }
-
-        public void LookAt(Transform target)
-        {
-            LookAt(target.position);
         }
 
         public void SetParent(Transform p)
@@ -173,20 +139,9 @@ namespace UnityEngine
             StandIn.HierarchyActiveChanged(gameObject, wasActive);
         }
 
-        public void SetPositionAndRotation(Vector3 pos, Quaternion rot)
-        {
-            position = pos;
-            rotation = rot;
-        }
-
         public Transform GetChild(int index)
         {
             return children[index];
-        }
-
-        public int GetSiblingIndex()
-        {
-            return parentTransform == null ? 0 : parentTransform.children.IndexOf(this);
         }
 
         public void SetSiblingIndex(int index)
@@ -197,11 +152,6 @@ namespace UnityEngine
                 list.Remove(this);
                 list.Insert(Math.Max(0, Math.Min(index, list.Count)), this);
             }
-        }
-
-        public void SetAsFirstSibling()
-        {
-            SetSiblingIndex(0);
         }
 
         public void SetAsLastSibling()
@@ -221,26 +171,6 @@ namespace UnityEngine
                 }
             }
             return t;
-        }
-
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; t != null; t = t.parentTransform)
-            {
-                if (t == p)
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
-        public void DetachChildren()
-        {
-            foreach (Transform c in children.ToArray())
-            {
-                c.SetParent(null);
-            }
         }
 
         public IEnumerator GetEnumerator()
@@ -264,23 +194,10 @@ namespace UnityEngine
         public Vector2 offsetMin { get; set; }
         public Vector2 offsetMax { get; set; }
 
-        public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
-
         public Vector3 anchoredPosition3D
         {
             get { return new Vector3(anchoredPosition.x, anchoredPosition.y, localPosition.z); }
             set { anchoredPosition = new Vector2(value.x, value.y); }
-        }
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            sizeDelta = axis == Axis.Horizontal ? new Vector2(size, sizeDelta.y) : new Vector2(sizeDelta.x, size);
-        }
-
-        public enum Axis
-        {
-            Horizontal = 0,
-            Vertical = 1,
         }
     }
 }

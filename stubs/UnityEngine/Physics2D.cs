@@ -141,13 +141,9 @@ namespace UnityEngine
     {
         private Collider2D otherCollider;
 
-        public Collider2D collider => otherCollider;
-
         public Rigidbody2D rigidbody => otherCollider != null ? otherCollider.attachedRigidbody : null;
 
         public GameObject gameObject => otherCollider != null ? otherCollider.gameObject : null;
-
-        public Transform transform => otherCollider != null ? otherCollider.transform : null;
     }
 
     public static class Physics2D

@@ -135,11 +135,6 @@ namespace UnityEngine
             floats[nameID] = value;
         }
 
-        public float GetFloat(int nameID)
-        {
-            return floats.TryGetValue(nameID, out float v) ? v : 0f;
-        }
-
         public void SetVector(string name, Vector4 value)
         {
             SetVector(Shader.PropertyToID(name), value);
@@ -148,11 +143,6 @@ namespace UnityEngine
         public void SetVector(int nameID, Vector4 value)
         {
             vectors[nameID] = value;
-        }
-
-        public Vector4 GetVector(int nameID)
-        {
-            return vectors.TryGetValue(nameID, out Vector4 v) ? v : default;
         }
 
         public void SetTexture(int nameID, Texture value)
@@ -192,11 +182,6 @@ namespace UnityEngine
         public void SetFloat(int nameID, float value)
         {
             floats[nameID] = value;
-        }
-
-        public float GetFloat(int nameID)
-        {
-            return floats.TryGetValue(nameID, out float v) ? v : 0f;
         }
     }
 
@@ -255,11 +240,6 @@ namespace UnityEngine
                 throw new ArgumentException("LoadRawTextureData: not enough data provided (will result in overread).");
             }
             Buffer.BlockCopy(data, 0, pixels, 0, pixels.Length);
-        }
-
-        public byte[] GetRawTextureData()
-        {
-            return (byte[])pixels.Clone();
         }
 
         // Reads from the active render target; nothing is drawn into one, so the pixels read are blank.
@@ -526,11 +506,6 @@ namespace UnityEngine
         }
 
         private bool created;
-
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer)
-        {
-            return GetTemporary(width, height);
-        }
 
         public static RenderTexture GetTemporary(int width, int height)
         {
@@ -849,14 +824,6 @@ namespace UnityEngine
         public void SetData(Array data)
         {
             this.data = (Array)data.Clone();
-        }
-
-        public void GetData(Array data)
-        {
-            if (this.data != null)
-            {
-                Array.Copy(this.data, data, Math.Min(this.data.Length, data.Length));
-            }
         }
 
         public void Release()

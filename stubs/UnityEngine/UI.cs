@@ -43,16 +43,6 @@ namespace UnityEngine.UI
         private bool wholeNumbersHeld;
         private float valueHeld;
 
-        public float minValue
-        {
-            get { return minValueHeld; }
-            set
-            {
-                minValueHeld = value;
-                this.value = valueHeld;
-            }
-        }
-
         public float maxValue
         {
             get { return maxValueHeld; }
