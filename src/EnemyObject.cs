@@ -541,33 +541,11 @@ namespace LORNEREX
         }
 
         /// <summary>
-        /// Walks at the walk speed, turning at walls, and falls with the jump gravity when there is
-        /// no floor, the fall capped at the jump speed.
+        /// The movement of one frame. The base has nothing to do: every kind moves by its own rule
+        /// and overrides this.
         /// </summary>
         protected virtual void Move()
         {
-            if (isGround)
-            {
-                if (IsWall())
-                {
-                    SetTurn(!isLeft, false, true);
-                }
-                speedX = (IsTurnWait() ? 0f : (param.GetWalkSpeed() * (isLeft ? -1 : 1)));
-            }
-            else if (IsFall())
-            {
-                speedX = 0f;
-                speedY -= param.GetJumpGravity() * Time.deltaTime;
-                if (speedY < -param.GetJumpSpeedY())
-                {
-                    speedY = -param.GetJumpSpeedY();
-                }
-            }
-            if (rb)
-            {
-                rb.velocity = new Vector2(speedX, speedY);
-            }
-            SetMotionParam();
         }
 
         /// <summary>
