@@ -2433,13 +2433,14 @@ namespace LORNEREX
         /// </summary>
         void CreateFood(Vector3 pos, int id, bool big)
         {
+            // The marker is the saved reward position, so it moves even when no model is rented.
+            foodPosCursor[id].transform.position = pos;
             if (!foodModel[id])
             {
                 ModelController model = ModelManager.Instance.RentFood(FOOD_KIND.BANANA, big);
                 if (model)
                 {
                     foodPosCursor[id].gameObject.SetActive(true);
-                    foodPosCursor[id].transform.position = pos;
                     model.transform.parent = foodPosCursor[id];
                     model.transform.localPosition = Vector3.down;
                     model.transform.localScale = Vector3.one;

@@ -264,9 +264,10 @@ namespace UnityEngine
             }
             Type type = value.GetType();
             if (depth < 8 && !type.IsPrimitive && !type.IsEnum && type.IsDefined(typeof(SerializableAttribute), false)
-                && !typeof(Delegate).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null && !type.IsValueType)
+                && !typeof(Delegate).IsAssignableFrom(type) && !type.IsValueType)
             {
-                object o = Activator.CreateInstance(type, true);
+                bool hasDefault = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
+                object o = hasDefault ? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
                 foreach (FieldInfo f in UnitySerialization.SerializedFields(type))
                 {
                     f.SetValue(o, CopyValue(f.GetValue(value), map, depth + 1));
