@@ -1048,7 +1048,7 @@ namespace LORNEREX
                 data.comment = "こめんと：" + id;
 
                 data.SaveHeader(id);
-                screenShotObj?.CaptureScreenShot(id);
+                screenShotObj.CaptureScreenShot(id);
 
                 SaveStageData(id);
 
@@ -1065,7 +1065,7 @@ namespace LORNEREX
         /// </summary>
         public void SaveWorkshopStageData()
         {
-            screenShotObj?.CaptureScreenShot(9999);
+            screenShotObj.CaptureScreenShot(9999);
             SaveStageData(9999);
         }
 
@@ -1113,9 +1113,9 @@ namespace LORNEREX
             StageData src = ResourceManager.Instance.FindAsset<StageData>("share_stage_editor", "Data/EditStageBase.asset", false);
             if(src) { stageDataBase = UnityEngine.Object.Instantiate(src); }
 
-            // If the base asset is not found, the previous stageDataBase is used instead; with
-            // none yet, the stage just cleared by the caller is kept.
-            if (stageDataBase) { editStageData = stageDataBase; }
+            // If the base asset is not found, the previous stageDataBase, which may be null, is
+            // used instead.
+            editStageData = stageDataBase;
 
             // エディタ初期画像設定
             EditImageData initImageData = Singleton<StageEditModeUIManager>.Instance.GetEditImageData(0);
@@ -1510,12 +1510,9 @@ namespace LORNEREX
             // BGM対応
             editStageData.imageDataID = editImageDataID;
             EditImageData imageData = Singleton<StageEditModeUIManager>.Instance.GetEditImageData(editStageData.imageDataID);
-            // With no image data for the stored background id, the stored hard flag and BGM stay.
-            if (imageData)
-            {
-                editStageData.isHard = imageData.IsHard();
-                editStageData.bgmID = imageData.bgmID;
-            }
+            // Fails if the stored background id has no image data.
+            editStageData.isHard = imageData.IsHard();
+            editStageData.bgmID = imageData.bgmID;
 
             RefreshData();
         }
@@ -2556,14 +2553,11 @@ namespace LORNEREX
 
             if (!enemyHUDList.ContainsKey(pos))
             {
-                // A null HUD prefab gives no HUD, and the enemy is kept without one.
+                // A null HUD prefab makes this call fail.
                 EditEnemyHUD hud = CreateEnemyHUD();
-                if (hud)
-                {
-                    hud.SetDir(isLeft);
-                    hud.SetPos(GetHUDPosCharaPos(pos));
-                    enemyHUDList.Add(pos, hud);
-                }
+                hud.SetDir(isLeft);
+                hud.SetPos(GetHUDPosCharaPos(pos));
+                enemyHUDList.Add(pos, hud);
             }
             else
             {
@@ -2658,15 +2652,14 @@ namespace LORNEREX
         }
 
         /// <summary>
-        /// Returns all models, clears every dictionary, destroys the enemy HUDs and forgets the
-        /// background. Run it before any stage load.
+        /// Returns all models, clears every dictionary except decoBlockList, destroys the enemy
+        /// HUDs and forgets the background. Run it before any stage load.
         /// </summary>
         private void InitEditData()
         {
             ModelManager.Instance.ReturnAll();
 
             blockList.Clear();
-            decoBlockList.Clear();
             blockDataList.Clear();
 
             enemyModelList.Clear();

@@ -985,8 +985,8 @@ namespace LORNEREX
 
         /// <summary>
         /// Returns NONE while the entry panel is still visible or closing. Once it is hidden, the
-        /// result is DECIDE or CANSEL, based on the panel's decide flag. Without the panel the
-        /// result is DECIDE, so the players already entered play.
+        /// result is DECIDE or CANSEL, based on the panel's decide flag. A missing panel counts as
+        /// hidden (IsHide), and with nobody to cancel the result is DECIDE.
         /// </summary>
         public RESULT GetResultPlayerEntry()
 		{

@@ -91,6 +91,7 @@ namespace Game.Tests
             Set(editor, "statusTxt", Child(prefab, "status").AddComponent<TextMeshProUGUI>());
             Set(editor, "plPosCursor", Enumerable.Range(0, 4).Select(i => Child(prefab, "pl" + i).transform).ToArray());
             Set(editor, "foodPosCursor", Enumerable.Range(0, 5).Select(i => Child(prefab, "food" + i).transform).ToArray());
+            Set(editor, "screenShotObj", Child(prefab, "Screenshot").AddComponent<EditorScreenshot>());
             return new Dictionary<string, UnityEngine.Object>
             {
                 { "data/editimagedatatbl.asset", Table<EditImageDataTbl, EditImageData>(image) },
@@ -100,6 +101,7 @@ namespace Game.Tests
                 { "data/editsavedatatbl.asset", Table<EditSaveDataTbl, EditSaveData>(Row<EditSaveData>(0), Row<EditSaveData>(1)) },
                 { "data/editstagebase.asset", Walls() },
                 { "prefabs/stageeditmodemanager.prefab", prefab },
+                { "prefabs/editenemyhud.prefab", Child(assets, "EditEnemyHUD").AddComponent<EditEnemyHUD>().gameObject },
                 { "prefabs/stageeditmodeui.prefab", Child(assets, "StageEditModeUI").AddComponent<StageEditModeUIManager>().gameObject },
             };
         }
