@@ -7,14 +7,17 @@ namespace Game.Tests
     public class StartTests
     {
         [Fact]
-        public void BootReachesTheTitleAndKeepsSavedSettingsAcrossRuns()
+        public void BootReachesTheTitleInTheSteamLanguageAndKeepsSavedSettingsAcrossRuns()
         {
             using (var run = new GameRun())
             {
+                System.Environment.SetEnvironmentVariable("STEAM_LANGUAGE", "japanese");
                 run.Boot();
                 run.StepUntil(() => run.LoadedScenes.Contains("SceneTitle"));
+                System.Environment.SetEnvironmentVariable("STEAM_LANGUAGE", null);
                 Assert.Equal(new[] { "world_scene", "SceneLogo", "SceneTitle" }, run.LoadedScenes.GetRange(0, 3).ToArray());
                 Assert.True(GlobalData.Instance.isInit);
+                Assert.Equal(LANGUAGE.JPN, GlobalData.Instance.GetLanguage());
 
                 GlobalData.Instance.saveData.param.BGMVol = 0.25f;
                 GlobalData.Instance.DataSave();
