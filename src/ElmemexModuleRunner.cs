@@ -115,7 +115,7 @@ namespace LORNEREX
                 ElmemexModuleImporter.addGameSetting((int)ElmemexModuleImporter.DIPSW.DipSW_English);
             }
             ElmemexModuleImporter.addGameSetting(ElmemexModuleImporter.GameSetting_Continue.gt_Continue_Infinite);
-            ElmemexModuleImporter.addGameSetting((int)ElmemexModuleImporter.DIPSW.DipSW_Life_1);
+            ElmemexModuleImporter.addGameSetting(ElmemexModuleImporter.GameSetting_Player.gt_Player_1P);
             ElmemexModuleImporter.addGameSetting(ElmemexModuleImporter.GameSetting_Bullet.gt_Bullet_Infinite);
             ElmemexModuleImporter.addGameSetting(ElmemexModuleImporter.GameSetting_Round.gt_Round_2);
             // Settings take effect only after reflectGameSetting, so every addGameSetting call

@@ -190,6 +190,10 @@ namespace ELMEMEX
         {
             public const int gt_Round_2             = 18;
         }
+        public static class GameSetting_Player
+        {
+            public const int gt_Player_1P           = 19;       /*!< one player only */
+        }
 
         //============================================================
         // 構造体等定義

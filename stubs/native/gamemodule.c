@@ -7,7 +7,8 @@
  * or the full-power debug flag, clears a round every ROUND_FRAMES (power-clear clears one at once); clearing
  * FINAL_ROUND rounds sets the all-clear achievement and shows the ending. A life is lost every LIFE_FRAMES;
  * with no lives left -> game over screen -> demo. With the unlimited-continue setting (16) the continue screen
- * comes first: start with a credit within CONTINUE_FRAMES plays on. The picture is a blank (opaque black) BGRA
+ * comes first: start with a credit within CONTINUE_FRAMES plays on; with the one-player setting (19) only the
+ * first pad's start begins play. The picture is a blank (opaque black) BGRA
  * buffer and the sound is silence. Each player's best score is kept and goes to the save data.
  * C's int stands for the importer's marshalled bool (4 bytes).
  */
@@ -55,7 +56,7 @@ typedef struct
     Player players[PLAYERS];
     int achievements[ACHIEVEMENTS];
     int pending[MAX_SETTINGS], pending_count, applied[MAX_SETTINGS], applied_count;
-    int lives_setting, free_continue;
+    int lives_setting, free_continue, one_player;
     int disable_hit, never_decrement, full_power, power_clear, give_up, round_select, round_no, another1, another2;
     uint8_t texture[TEX_W * TEX_H * 4];
     uint8_t save[SAVE_SIZE];
@@ -203,6 +204,8 @@ EXPORT void GT(update)(void)
     {
         pressed[p] = m->buttons[p] & ~m->prev_buttons[p];
         m->prev_buttons[p] = m->buttons[p];
+        if (p > 0 && m->one_player)
+            pressed[p] &= ~(1ULL << BTN_START);
         if ((pressed[p] >> BTN_COIN & 1) && m->credits < 9)
             m->credits++;
     }
@@ -343,7 +346,7 @@ EXPORT void GT(addGameSetting)(int setting)
         m->pending[m->pending_count++] = setting;
 }
 
-/* Applies the settings added since initGameSetting; DIPSW 12..15 give 1, 2, 3 or 5 lives, 16 unlimited continues. */
+/* Applies the settings added since initGameSetting; DIPSW 12..15 give 1, 2, 3 or 5 lives, 16 unlimited continues, 19 one player. */
 EXPORT void GT(reflectGameSetting)(void)
 {
     static const int lives[] = { 1, 2, 3, 5 };
@@ -351,12 +354,14 @@ EXPORT void GT(reflectGameSetting)(void)
         return;
     memcpy(m->applied, m->pending, sizeof m->pending);
     m->applied_count = m->pending_count;
-    m->free_continue = 0;
+    m->free_continue = m->one_player = 0;
     for (int i = 0; i < m->applied_count; i++)
         if (m->applied[i] >= 12 && m->applied[i] <= 15)
             m->lives_setting = lives[m->applied[i] - 12];
         else if (m->applied[i] == 16)
             m->free_continue = 1;
+        else if (m->applied[i] == 19)
+            m->one_player = 1;
 }
 
 EXPORT void GT(DebugParameter_setDisableHitJudge)(int f) { if (m) m->disable_hit = f != 0; }

@@ -20,14 +20,18 @@ namespace Game.Tests
             using (var run = new GameRun())
             {
                 run.Boot();
-                run.StepUntil(() => run.LoadedScenes.Contains("SceneTitle"));
-                StandIn.SetKey(KeyCode.Return, true);
-                run.Step();
-                InputManager.Instance.SetPlayerController(PLAYER_CTRL.PL_1, true);  // the keyboard is player 1's pad
-                StandIn.SetKey(KeyCode.Return, false);
-                var runner = new GameObject("Arcade").AddComponent<ElmemexModuleRunner>();
-                runner.EnableInput();
-                run.StepUntil(() => State() == GameState.GameState_AdvertiseDemo, 100);
+                run.StepUntil(() => Mother.Instance.CurrentSceneName() == "SceneWorld" && !InputManager.Instance.disableSoftReset);
+                run.Press(KeyCode.H);  // the keyboard is player 1's pad
+                while (GlobalData.Instance.GetAreaID() != GameConst.ORIGINAL_AREA_ID)
+                {
+                    run.Press(KeyCode.D);
+                }
+                run.Press(KeyCode.J);  // the hub's arcade cabinet makes the runner
+                run.StepUntil(() => Object.FindObjectOfType<ElmemexModuleRunner>() && State() == GameState.GameState_AdvertiseDemo, 200);
+                var runner = Object.FindObjectOfType<ElmemexModuleRunner>();
+
+                run.Press(KeyCode.T);  // the aspect key (L2 in the key config) flips the saved setting
+                Assert.True(GlobalData.Instance.saveData.param.originalAspect);
 
                 run.Press(KeyCode.H);  // coin (L1)
                 run.Press(KeyCode.N);  // start (R1)
