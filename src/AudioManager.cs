@@ -36,6 +36,8 @@ namespace LORNEREX
 			// The ACF is registered before any cue sheet is added, so the sheets load after the
 			// categories they use exist.
 			CriAtomEx.RegisterAcf(null, CriWare.streamingAssetsPath + "/Audio/bubble_snd.acf");
+			// The saved volumes reach the categories now that the ACF holds them.
+			GlobalData.Instance.InitSoundVol();
 			yield return null;
 			// Sheets load one at a time, and each is waited on until IsLoading clears. Only the
 			// BGM sheet has a separate AWB stream file.

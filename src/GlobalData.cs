@@ -1322,7 +1322,7 @@ namespace LORNEREX
 		//========================================================
 		//  音量を初期化
 		//========================================================
-		void InitSoundVol()
+		public void InitSoundVol()
 		{
 			AudioManager.Instance.SetVolBGM(saveData.param.BGMVol);
 			AudioManager.Instance.SetVolSE(saveData.param.SEVol);

@@ -18,6 +18,7 @@ namespace LORNEREX
 		{
 			// Steam comes up first: GlobalData.Init reads the client language.
 			CreateManager<SteamManager>();
+			CreateManager<CSteamWorkshop>();
 			CreateManager<Resident>();
 			CreateManager<DebugUtility>();
 			CreateManager<ResourceManager>();
@@ -41,6 +42,7 @@ namespace LORNEREX
 			CreateManager<TrophyManager>();
 			// The stage's still for the pause and continue screens is taken by its own camera.
 			new GameObject( "CaptureCamera", typeof( Camera ), typeof( CaptureCamera ) );
+			CreateManager<DisvisibleTitleBar>();
 		}
 
 		private static T CreateManager<T>() where T : Component
@@ -82,7 +84,8 @@ namespace LORNEREX
 		}
 
 		/// <summary>
-		/// Hides every shared screen, returns pooled objects and stops the music, then goes to the title.
+		/// Hides every shared screen, returns pooled objects, stops the music and leaves editor mode (as the editor's own
+		/// return to the title does), then goes to the title.
 		/// </summary>
 		public void ReturnTitle()
 		{
@@ -97,6 +100,7 @@ namespace LORNEREX
 			EffectManager.Instance.ReturnAll();
 			EffectManager.Instance.CleanUp();
 			AudioManager.Instance.StopBGM();
+			GlobalData.Instance.SetEditStage( null );
 			OnTerminate( SceneName.GetSceneName( SceneName.SceneID.SceneTitle ) );
 		}
 

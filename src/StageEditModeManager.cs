@@ -25,10 +25,10 @@ namespace LORNEREX
         public enum CONTENT_STATUS
         {
             NOT_HAVE = 0,   // 未取得
+            HIDDEN = NOT_HAVE, // 非表示: locked content is not had yet
             GET,            // 取得
             NEW,            // 取得済み(New)
             HAVE,           // 取得済み
-            HIDDEN,         // 非表示
 
             NUM,
         }

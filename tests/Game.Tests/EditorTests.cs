@@ -1,5 +1,6 @@
 // The user stage editor with its tables and prefabs made here as the share_stage_editor bundle: a stage edited with
-// the pad, saved to a slot and loaded back, then handed to a test play and restored when the stage scene returns.
+// the pad, saved to a slot and loaded back, then handed to a test play and restored when the stage scene returns;
+// a soft reset from a test play leaves editor mode.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -106,23 +107,29 @@ namespace Game.Tests
             };
         }
 
+        // From the world hub to the editor's menu, with the bundle above.
+        private static (StageEditModeManager, StageEditModeUIManager) OpenEditor(GameRun run)
+        {
+            run.Boot();
+            run.StepUntil(() => Mother.Instance.CurrentSceneName() == "SceneWorld" && !InputManager.Instance.disableSoftReset);
+            run.Press(KeyCode.H);  // the first action key claims the keyboard for player 1
+            var bundles = (Dictionary<string, Dictionary<string, UnityEngine.Object>>)typeof(ResourceManager).GetField("_assets", Fields).GetValue(ResourceManager.Instance);
+            bundles["share_stage"] = new Dictionary<string, UnityEngine.Object>();
+            bundles["share_stage_editor"] = EditorBundle();
+            UnityEngine.Object.FindObjectOfType<SceneWorld>().Terminate(SceneName.SceneID.SceneStageEditMode);
+            run.StepUntil(() => StageEditModeManager.Instance != null && StageEditModeManager.Instance.IsLoaded());
+            StageEditModeUIManager ui = StageEditModeUIManager.Instance;
+            run.StepUntil(() => ui.GetUIMode() == StageEditModeUIManager.UI_MODE.MENU);
+            return (StageEditModeManager.Instance, ui);
+        }
+
         [Fact]
         public void AStageEditedWithThePadSavesLoadsBackAndComesBackFromATestPlay()
         {
             using (var run = new GameRun())
             {
                 void Keys(params KeyCode[] keys) { foreach (KeyCode k in keys) { run.Press(k); } }
-                run.Boot();
-                run.StepUntil(() => Mother.Instance.CurrentSceneName() == "SceneWorld" && !InputManager.Instance.disableSoftReset);
-                run.Press(KeyCode.H);  // the first action key claims the keyboard for player 1
-                var bundles = (Dictionary<string, Dictionary<string, UnityEngine.Object>>)typeof(ResourceManager).GetField("_assets", Fields).GetValue(ResourceManager.Instance);
-                bundles["share_stage"] = new Dictionary<string, UnityEngine.Object>();
-                bundles["share_stage_editor"] = EditorBundle();
-                UnityEngine.Object.FindObjectOfType<SceneWorld>().Terminate(SceneName.SceneID.SceneStageEditMode);
-                run.StepUntil(() => StageEditModeManager.Instance != null && StageEditModeManager.Instance.IsLoaded());
-                StageEditModeManager editor = StageEditModeManager.Instance;
-                StageEditModeUIManager ui = StageEditModeUIManager.Instance;
-                run.StepUntil(() => ui.GetUIMode() == StageEditModeUIManager.UI_MODE.MENU);
+                var (editor, ui) = OpenEditor(run);
 
                 // From the cursor's start: the block, two cells right the enemy, one up the wind, each picked as its tab does.
                 ui.SetMode(StageEditModeUIManager.UI_MODE.EDIT);
@@ -165,6 +172,21 @@ namespace Game.Tests
                 UnityEngine.Object.FindObjectOfType<SceneStage>().Terminate(SceneName.SceneID.SceneStageEditMode);
                 run.StepUntil(() => StageEditModeManager.Instance != null && StageEditModeManager.Instance != editor && StageEditModeManager.Instance.IsLoaded());
                 Assert.Equal(saved, JsonUtility.ToJson(GlobalData.Instance.GetEditStage()));
+            }
+        }
+
+        [Fact]
+        public void ASoftResetAfterATestPlayLeavesEditorMode()
+        {
+            using (var run = new GameRun())
+            {
+                var (editor, ui) = OpenEditor(run);
+                editor.SetEditStageData();
+                ui.SetMode(StageEditModeUIManager.UI_MODE.PLAY);
+                run.StepUntil(() => run.LoadedScenes.Contains("SceneStage") && !InputManager.Instance.disableSoftReset, 60);
+                run.Press(KeyCode.Q);
+                run.StepUntil(() => Mother.Instance.CurrentSceneName() == "SceneWorld");
+                Assert.Equal((GAME_MODE.BASIC, 1), (GlobalData.Instance.GetGameMode(), GlobalData.Instance.GetAreaID()));
             }
         }
     }

@@ -1,5 +1,5 @@
-// The stage editor's Workshop requests through CSteamWorkshop and the Steam stand-in, polled frame by frame the way
-// the workshop tabs poll them.
+// The stage editor's Workshop requests through the CSteamWorkshop that Mother makes and the Steam stand-in, polled
+// frame by frame the way the workshop tabs poll them.
 using System.Collections.Generic;
 using System.IO;
 using LORNEREX;
@@ -20,12 +20,6 @@ namespace Game.Tests
             File.WriteAllText(Path.Combine(dir, "content", StageEditModeManager.StageDataFileName), stage);
         }
 
-        private static CSteamWorkshop StartSteam()
-        {
-            new GameObject("SteamManager").AddComponent<SteamManager>();
-            return new GameObject("CSteamWorkshop").AddComponent<CSteamWorkshop>();
-        }
-
         [Fact]
         public void VoteQueryListsByVotesDownloadsTheStageAndAVoteChangesTheVotes()
         {
@@ -33,7 +27,8 @@ namespace Game.Tests
             {
                 WriteItem(run, 100, "Low Stage", "Alice", 1, 3, "{\"stage\":100}");
                 WriteItem(run, 200, "Top Stage", "Bob", 5, 0, "{\"stage\":200}");
-                CSteamWorkshop ws = StartSteam();
+                run.Boot();
+                CSteamWorkshop ws = CSteamWorkshop.Instance;  // the manager Mother makes, as the tabs find it
 
                 ws.CreateUGCQuery(EUGCQuery.k_EUGCQuery_RankedByVote);
                 run.StepUntil(ws.IsGetQueryUGCResult);
@@ -77,7 +72,8 @@ namespace Game.Tests
         {
             using (var run = new GameRun())
             {
-                CSteamWorkshop ws = StartSteam();
+                run.Boot();
+                CSteamWorkshop ws = CSteamWorkshop.Instance;  // the manager Mother makes, as the tabs find it
                 var missing = new PublishedFileId_t(999);
                 ws.GetUGCDetails(missing);
                 var details = new SteamUGCDetails_t();
@@ -87,8 +83,8 @@ namespace Game.Tests
                 Assert.True(ws.IsDownloadItem());
                 Assert.Equal("", ws.GetListOfSubscribedItemsPath(missing));
 
-                StandIn.Reset();
-                ws = new GameObject("CSteamWorkshop").AddComponent<CSteamWorkshop>();
+                Object.Destroy(Object.FindObjectOfType<SteamManager>().gameObject);  // Steam shuts down
+                run.Step();
                 ws.CreateUGCQuery(EUGCQuery.k_EUGCQuery_RankedByVote);
                 Assert.Equal((true, 0u), (ws.IsGetQueryUGCResult(), ws.GetQueryUGCResultNum()));
                 bool voted = false;
