@@ -53,7 +53,7 @@ namespace Game.Tests
                 run.Boot();
                 run.StepUntil(() => Mother.Instance.CurrentSceneName() == "SceneWorld" && !InputManager.Instance.disableSoftReset);
                 run.Press(KeyCode.H);
-                // The challenge title as its prefab holds it; the challenge opens once area 12 is cleared.
+                // The challenge title as its prefab holds it; the challenge opens with the save's challenge flag.
                 var title = new GameObject("ChallengeTitleUI").AddComponent<ChallengeTitleUI>();
                 foreach (string text in new[] { "_stageText", "_stageNumText" })
                 {
@@ -64,7 +64,7 @@ namespace Game.Tests
                     Set(title, image, new GameObject(image).AddComponent<Image>());
                 }
                 Set(GameUIManager.Instance, "challengeTitleUI", title);
-                GlobalData.Instance.SetAreaClear(12);
+                GlobalData.Instance.saveData.param.isChallengeOpen = true;
 
                 foreach (int row in new[] { 0, 1 })
                 {
