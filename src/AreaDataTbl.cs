@@ -41,7 +41,7 @@ namespace LORNEREX
 		};
 		[SerializeField]
 		int chainNumScore = 10000;
-		float[] starScoreRate = { 0.025f, 0.5f, 0.10f };
+		float[] starScoreRate = { 0.025f, 0.05f, 0.10f };
 
 		[SerializeField]
 		List<int> stageScore = new List<int>();
