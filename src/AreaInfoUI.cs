@@ -46,11 +46,11 @@ namespace LORNEREX {
 
         public void Init(int no)
         {
-            // The challenge branch never sets originalAreaInfoObj, so it keeps whatever state it
-            // had before.
+            // Every branch sets all three panels, so only the selected one stays active.
             if (no == (int)UI_MAINMENU_ID.CHALLENGE)
             {
                 areaInfoObj.SetActive(false);
+                originalAreaInfoObj.SetActive(false);
                 challengeAreaInfoObj.SetActive(true);
             }
             else if( no == (int)UI_MAINMENU_ID.ORIGINAL)
