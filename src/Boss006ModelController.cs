@@ -68,7 +68,7 @@ namespace LORNEREX
 
 		protected override void Child_SetMotionState_VelocityY(float f)
 		{
-			_animator.SetFloat(_hashVelocityYFloat, Mathf.Abs(f));
+			_animator.SetFloat(_hashVelocityYFloat, f);
 		}
 
 		protected override void Child_SetMotionState_Ground(bool b)
