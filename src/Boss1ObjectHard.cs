@@ -261,11 +261,11 @@ namespace LORNEREX
                 return;
             }
 
-            // Outside the GAME state, a movement SE whose playback is already Removed is released
+            // Outside the GAME state, a movement SE whose playback is not yet Removed is stopped
             // through the AudioManager.
             if (Singleton<StageManager>.Instance.GetState() != StageManager.FSM_STATE.GAME)
             {
-                if (moveZSE.status == CriAtomExPlayback.Status.Removed)
+                if (moveZSE.status != CriAtomExPlayback.Status.Removed)
                 {
                     AudioManager.Instance.StopSE(moveZSE);
                 }
