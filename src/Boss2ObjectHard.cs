@@ -210,9 +210,9 @@ namespace LORNEREX
             if (isPause)
                 return;
 
-            // Outside the GAME state the loop sound is stopped once its playback is reported
+            // Outside the GAME state the loop sound is stopped while its playback is not yet
             // removed.
-            if (StageManager.Instance.GetState() != StageManager.FSM_STATE.GAME && moveZSE.status == CriAtomExPlayback.Status.Removed)
+            if (StageManager.Instance.GetState() != StageManager.FSM_STATE.GAME && moveZSE.status != CriAtomExPlayback.Status.Removed)
                 AudioManager.Instance.StopSE(moveZSE);
 
             switch (GetState())
