@@ -176,7 +176,7 @@ namespace LORNEREX
 				return;
 			}
 			//ゲーム中以外に移行した場合SE強制終了
-			if(StageManager.Instance.GetState() != StageManager.FSM_STATE.GAME && moveZSE.status == CriAtomExPlayback.Status.Removed){
+			if(StageManager.Instance.GetState() != StageManager.FSM_STATE.GAME && moveZSE.status != CriAtomExPlayback.Status.Removed){
 				AudioManager.Instance.StopSE(moveZSE);
 			}
 
