@@ -44,7 +44,7 @@ namespace LORNEREX{
 			if(!isAttack)return;
 			timer-=Time.deltaTime;
 			//判定の終了
-			if(timer<=attackTime){
+			if(timer<=0){
 				if(coll)coll.enabled=false;
 				AudioManager.Instance.StopSE(beamShootSE);
 			}
