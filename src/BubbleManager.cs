@@ -85,7 +85,12 @@ namespace LORNEREX
                 // isSpowner is true.
                 for (int i = 0; i < dic.Value; i++)
                 {
-                    var bubble = GameObject.Instantiate(bubblePrefabs.GetPrefab(dic.Key));
+                    var prefab = bubblePrefabs.GetPrefab(dic.Key);
+                    if (prefab == null)
+                    {
+                        continue;
+                    }
+                    var bubble = GameObject.Instantiate(prefab);
                     if (bubble)
                     {
                         bubble.transform.parent = this.transform;
@@ -226,6 +231,10 @@ namespace LORNEREX
                 {
                     // Each EXTEND kind still flagged in the stage data gets its own bubble, given
                     // its position and remaining life.
+                    if (!bubbles.Exists(b => b.kind == BUBBLE_KIND.EXTEND && !b.isSpowner && !b.gameObject.activeSelf))
+                    {
+                        break;
+                    }
                     EXTENDBubble extend = BubbleCreate(BUBBLE_KIND.EXTEND) as EXTENDBubble;
                     extend.SetExtendKind((EXTEND_KIND)i);
                     extend.Init(data.GetExBubblePos((EXTEND_KIND)i), false, false, data.GetExBubbleLife((EXTEND_KIND)i), (EXTEND_KIND)i);
