@@ -39,8 +39,8 @@ namespace LORNEREX
         {
             foreach (var spowner in spowners)
             {
-                // Only the component is destroyed here, not its GameObject.
-                Destroy(spowner);
+                // The whole GameObject is destroyed here, not just the component.
+                Destroy(spowner.gameObject);
             }
             spowners.Clear();
         }
