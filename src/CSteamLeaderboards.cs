@@ -4,8 +4,11 @@ using UnityEngine;
 /// <summary>
 /// リーダーボード検索のサンプル
 /// </summary>
-class CSteamLeaderboards
+class CSteamLeaderboards : MonoBehaviour
 {
+    //検索結果のコールバックを保持
+    private CallResult<LeaderboardFindResult_t> m_findResult;
+
     void Start()
     {
         //SteamManagerの初期化完了後にリーダーボードの検索開始
@@ -29,7 +32,8 @@ class CSteamLeaderboards
         Debug.Log("リーダーボードの検索開始");
 
         //リーダーボードが見つかったら呼ばれる
-        CallResult<LeaderboardFindResult_t>.Create().Set
+        m_findResult = CallResult<LeaderboardFindResult_t>.Create();
+        m_findResult.Set
             (
                 SteamUserStats.FindLeaderboard("RankingSample"),
                 OnFindLeaderboard
