@@ -23,9 +23,8 @@ namespace LORNEREX
         {
             // Bursting this bubble grants one life and reports the extend pickup to the stage.
             Singleton<PlayerManager>.Instance.AddLife();
-            // exKind comes from the base class, set in Init, while the trail effect uses
-            // extendKind from SetExtendKind.
-            Singleton<StageManager>.Instance.ExtendGet(exKind, true, true);
+            // The stage and the trail effect both use extendKind from SetExtendKind.
+            Singleton<StageManager>.Instance.ExtendGet(extendKind, true, true);
 
             if (EffectManager.Instance)
             {
