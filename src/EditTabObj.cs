@@ -374,7 +374,7 @@ namespace LORNEREX
 
         /// <summary>
         /// Picks and applies the first non hidden icon at or after the start, from the top or one
-        /// past the current index. On failure selIdx may be left past the end.
+        /// past the current index. On failure selIdx is clamped to the last index.
         /// </summary>
         public bool SetNext(bool top)
         {
@@ -400,6 +400,7 @@ namespace LORNEREX
                 }
             }
 
+            selIdx = Mathf.Min(selIdx, Mathf.Max(iconList.Count - 1, 0));
             return false;
         }
 
