@@ -296,12 +296,24 @@ namespace LORNEREX
 
                     CSteamWorkshop.Instance.GetUGCDetails(fileId);
                     // Gives the details request one frame before polling it. The poll that follows
-                    // has no timeout, so it can wait forever.
+                    // gives up once the timeout is reached.
                     yield return null;
                     // 情報の取得ができるまで待機
+                    bool isTimeover = false;
+                    timeoutTimer = 0.0f;
                     while(!CSteamWorkshop.Instance.GetSteamUGCDetailsData(ref details))
                     {
+                        timeoutTimer += Time.deltaTime;
+                        if (timeoutTime < timeoutTimer)
+                        {
+                            isTimeover = true;
+                            break;
+                        }
                         yield return null;
+                    }
+                    if (isTimeover)
+                    {
+                        break;
                     }
                     // 作者名とファイル名を高速で取得
                     WorkshopData data = new WorkshopData();
@@ -538,6 +550,7 @@ namespace LORNEREX
 
             // The error branch never resets rowNum or selIdx, and never calls UpdateCommentTxt.
             isGetItems = false;
+            jz = false;
 
             // 入力受付シーケンスを開始
             InputManager.Instance.SetIsButtonSettingMenu(true);
