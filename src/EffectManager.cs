@@ -408,7 +408,7 @@ namespace LORNEREX {
             
             if (camera) {
                 // If Play returns null because the pool is missing or empty, the trail is still
-                // added and Update will dereference a null _eo.
+                // added and Update only advances its time without moving anything.
                 TrailEffectObject trailEffectObject = new TrailEffectObject();
                 trailEffectObject._eo = Play(EFFECT_ID._068_UI_EXTEND, PLAY_ID.PLAY_ID_1, from, Vector3.zero, Vector3.one);
                 trailEffectObject._from = from;
@@ -491,7 +491,8 @@ namespace LORNEREX {
                 // so at half time (t = 0.5) the icon has covered about 18% of the way (0.5^2.5 ≈
                 // 0.177) and speeds up toward the target. The position is set before time
                 // advances, so the first frame draws exactly at _from.
-                trailEffectObject._eo.transform.localPosition = Vector3.Lerp(trailEffectObject._from, trailEffectObject._to, Mathf.Pow( Mathf.Min(trailEffectObject._time / trailEffectObject._totalTime, 1), 2.5f));
+                if (trailEffectObject._eo)
+                    trailEffectObject._eo.transform.localPosition = Vector3.Lerp(trailEffectObject._from, trailEffectObject._to, Mathf.Pow( Mathf.Min(trailEffectObject._time / trailEffectObject._totalTime, 1), 2.5f));
                 trailEffectObject._time += Time.deltaTime;
                 if (trailEffectObject._time >= trailEffectObject._totalTime) {
                     // Only values below 4 name a player meter, matching the four slots in
