@@ -199,6 +199,12 @@ namespace LORNEREX
                 return;
             }
 
+            // 攻撃後のディレイ中は次の攻撃を始めない
+            if (shotTimer > 0)
+            {
+                return;
+            }
+
             //攻撃の構え中かどうか
             if (IsShotPreWait())
             {
@@ -221,7 +227,7 @@ namespace LORNEREX
                 // 攻撃前モーション開始
                 TurnNearPlayer(true);
                 // With no windup running this starts one, so the next windup begins as soon as
-                // recovery ends.
+                // recovery and the delay end.
                 modelCtrl.SetMotionTrigger(ModelController.MOTION_TRIGGER.PRE_ATTACK2);
                 SetShotPreWait();
             }
