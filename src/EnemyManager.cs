@@ -160,12 +160,13 @@ namespace LORNEREX
 			foreach(EnemyObject enemy in enemys)
 			{
 				enemyCount++;//出現ナンバー
-				// Without a break every inactive enemy of this kind is re-created here, and a new
-				// instance is still made below.
+				// The first inactive enemy of this kind is re-created here and returned, so no new
+				// instance is made below.
 				if(!enemy.gameObject.activeSelf && info.enemyKind == enemy.GetKind())
 				{
 					enemy.Create(this.transform, info, enemyCount, true);
 					enemy.gameObject.SetActive(true);
+					return enemy;
 				}
 			}
 			//実体化のTransform情報を使って、作成済みの敵の情報をコピーして作成する
