@@ -17,7 +17,7 @@ namespace LORNEREX
         {
             foreach (var enemyPrefab in enemyPrefabs)
             {
-                if (kind == enemyPrefab.GetKind())
+                if (enemyPrefab != null && kind == enemyPrefab.GetKind())
                 {
                     return enemyPrefab;
                 }
