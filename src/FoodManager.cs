@@ -134,6 +134,10 @@ namespace LORNEREX
 
         public void ClearFoodsCreate(ref StageData data, STAGE_CLEAR_RANK rank, FOOD_KIND kind)
         {
+            if (!clearFoodNumDic.ContainsKey(rank))
+            {
+                return;
+            }
             // 大きい餌の設定
             for (int i = 0; i < clearFoodNumDic[rank].largeNum; i++)
             {
