@@ -1876,13 +1876,13 @@ namespace LORNEREX
         {
             foreach (var area in saveData.param.areaStats)
             {
-                // Only player counts 1 to 3 are tested, and the first matching record decides the
-                // result even when its isPlay is false.
-                for (int i = 1; i < 4; i++)
+                // Player counts 1 to 4 are tested, and any matching record with isPlay set makes
+                // the result true.
+                for (int i = 1; i <= 4; i++)
                 {
-                    if (area.IsAreaID(id, i))
+                    if (area.IsAreaID(id, i) && area.isPlay)
                     {
-                        return area.isPlay;
+                        return true;
                     }
                 }
             }
