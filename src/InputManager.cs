@@ -129,9 +129,10 @@ namespace LORNEREX
 				switch (padType)
 				{
 					case PadType.TYPE_KEYBOARD:
-						// Keyboard icons are keyed by KeyCode, so icon_id must be a KeyCode with
-						// an entry in KeyboardIconIndexDic, or the lookup throws.
-						int idx = InputManager.Instance.KeyboardIconIndexDic[(KeyCode)icon_id];
+						// Keyboard icons are keyed by KeyCode; a KeyCode with no entry in
+						// KeyboardIconIndexDic has no icon and gives null.
+						int idx;
+						if(!InputManager.Instance.KeyboardIconIndexDic.TryGetValue((KeyCode)icon_id, out idx)) return null;
 						return keyboardIcon[idx];
 
 					case PadType.TYPE_XONE: return xboxIcon[icon_id];
@@ -1030,6 +1031,8 @@ namespace LORNEREX
 
 			padId = GetControllerType(padId);
 
+			if(padId == PadID.NUM) return false;
+
 			if(padAssign.ContainsKey(key))	return ((trgButtons[(int)padId] & (long)(padAssign[key])) > 0);
 			else
 			{
@@ -1270,10 +1273,9 @@ namespace LORNEREX
 				}
 			}
 
-			// The keyboard takes the first slot after the detected joysticks. With exactly four
-			// joysticks it takes slot 0. Example: two names put the keyboard in slot 3. padTypes
-			// has five entries, so more than four names would index past its end.
-			keyboardAssignedPad = (PadID)((names.Length == userSlotNumber) ? 0 : (names.Length + 1));
+			// The keyboard takes the first slot after the detected joysticks. With four or more
+			// joysticks it takes slot 0. Example: two names put the keyboard in slot 3.
+			keyboardAssignedPad = (PadID)((names.Length >= userSlotNumber) ? 0 : (names.Length + 1));
 			padTypes[(int)keyboardAssignedPad] = PadType.TYPE_KEYBOARD;
 		}
 
