@@ -208,6 +208,9 @@ namespace LORNEREX
 							 InputManager.Instance.IsNpadTriggerKey( InputManager.KeyID.PAUSE,  InputManager.PadID.PAD_1 ) ){
 						
 						AudioManager.Instance.PlaySE( UI_SE.RETURN );
+						SettingUIManager.Instance.SetMode( SettingUIManager.UI_MODE.HIDE, SettingUIManager.OPEN_SCENE.PAUSE );
+						StageUIManager.Instance.Close( StageUIManager.UI_KIND.PAUSE );
+						InputManager.Instance.SetIsButtonSettingMenu( false, true );	//	ボタン設定画面制御  閉じる時はfalse
 						decideButton = BUTTON_KIND.RETURN;
 					}
 				}else{
