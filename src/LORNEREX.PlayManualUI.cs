@@ -42,11 +42,11 @@ namespace LORNEREX
 		}
 
 		/// <summary>
-		/// Stores the page but writes it to the maximum page text, not the current page text.
+		/// Stores the page and shows it with the current page text.
 		/// </summary>
 		public void SetPageNo( int no ){ 
 			pageNo = no;	
-			TMPNonAllocUtil.SetCharNonAlloc( pageMaxTxt, pageNo );
+			SetInfoTxt();
 		}
 		public void SetPageMax(){
 			SetPageMax( infoPages.Length );
