@@ -84,10 +84,10 @@ namespace LORNEREX{
         }
         /// <summary>プレイヤー全員消す</summary>
         public void DestroyAllPlayer(){
-            // Destroy is given the PlayerObject component rather than its GameObject, and the list
+            // Destroy is given each player's GameObject, and the list
             // is cleared whether or not the objects are gone.
             for(int i = players.Count - 1; i >= 0; i--){
-                Destroy(players[i]);
+                Destroy(players[i].gameObject);
             }
             players.Clear();
         }
