@@ -352,6 +352,7 @@ public class PlayerObject : MonoBehaviour, IHitAttack, IHitAttackEnemy, IRelease
 		isDash = false;
 		isCrouch = false;
 		isCapturedBubble = false;
+		isResque = false;
 		pushBubbleCollObj.SetActive(true);
 		bubbleHitObj.SetActive(true);
 		isDead = false;
