@@ -48,8 +48,8 @@ namespace LORNEREX
 		public void SetPageNo(int no)
 		{
 			pageNo = no;
-			// This writes to pageMaxTxt, not pageNowTxt.
-			pageMaxTxt.SetCharNonAlloc(pageNo, false);
+			// The page counter is one-based.
+			pageNowTxt.SetCharNonAlloc(pageNo + 1, false);
 		}
 
 		public void SetPageMax()
