@@ -164,6 +164,11 @@ namespace LORNEREX
 
             // 非同期ロードで効率化
             // 非圧縮型で高速化。
+            if (!File.Exists(directoryPath + "/" + assetBundleName))
+            {
+                _assetLoading = false;
+                yield break;
+            }
             byte[] data = File.ReadAllBytes(directoryPath + "/" + assetBundleName);
             var assetBundleCreateReq = AssetBundle.LoadFromMemoryAsync(data);
             while (!assetBundleCreateReq.isDone)
@@ -265,6 +270,12 @@ namespace LORNEREX
 
             // 非同期ロードで効率化
             // 非圧縮型で高速化。
+            if (!File.Exists(directoryPath + "/" + assetBundleName))
+            {
+                observer.OnError(new Exception("Error : Asset Bundle not found. : " + directoryPath + "/" + assetBundleName));
+                _assetLoading = false;
+                yield break;
+            }
             byte[] data = File.ReadAllBytes(directoryPath + "/" + assetBundleName);
             var assetBundleCreateReq = AssetBundle.LoadFromMemoryAsync(data);
             while (!assetBundleCreateReq.isDone)
