@@ -53,6 +53,7 @@ public class SerializableDateTime : ISerializationCallbackReceiver
 
     public void OnBeforeSerialize()
     {
+        text = ToString();
     }
 
     public override string ToString()
