@@ -112,7 +112,7 @@ namespace LORNEREX
                     // stays non-NUM and the menu takes no more input while the return to the title
                     // runs.
                     Mother.Instance.ReturnTitle();
-                    decideButton = selButton;
+                    decideButton = BUTTON_KIND.BASIC_SETTING;
                 }
                 else
                 {
