@@ -244,8 +244,7 @@ namespace LORNEREX
             int xSize = GetXNum();
             int ySize = GetYNum();
 
-            // Each existing row count adds a further row holding only the missing width cells,
-            // appended after the old rows rather than widening them.
+            // Each existing row is widened with the missing width cells.
             for (int i = 0; i < ySize; i++)
             {
                 List<BlockData> newList = new List<BlockData>();
@@ -256,8 +255,7 @@ namespace LORNEREX
                     newList.Add(newData);
                 }
 
-                BlockDataList dataList = new BlockDataList(newList);
-                blockDataTbl.Add(dataList);
+                blockDataTbl[i].List.AddRange(newList);
             }
             // Rows are added up to h-1 here, unlike the h+1 rows that SetBlockDataSize builds.
             for (int i = ySize; i < h; i++)
@@ -379,13 +377,12 @@ namespace LORNEREX
 
             foreach (var dataList in blockDataTbl)
             {
-                // The FindLastIndex result is incremented only for the comparison; when a row has
-                // an active cell, lastXIndex takes the full row length instead.
+                // lastXIndex becomes one past the last active cell over all rows.
                 int checkIndex = dataList.List.FindLastIndex(x => (x.IsActive() == true));
                 ++checkIndex;
                 if (checkIndex > lastXIndex)
                 {
-                    lastXIndex = dataList.List.Count;
+                    lastXIndex = checkIndex;
                 }
             }
             foreach (var dataList in blockDataTbl)
@@ -400,20 +397,14 @@ namespace LORNEREX
 
             //Y削り
             int lastYIndex = 0;
-            bool isEnmptyLine = false;
-            // isEnmptyLine starts false and is never set true, so the loop counts every row and no
-            // Y trimming happens.
+            // lastYIndex becomes one past the last row with an active cell, so only the empty rows
+            // at the top are trimmed.
             for (int i=0;i<blockDataTbl.Count; ++i)
             {
-                if(isEnmptyLine == true && blockDataTbl[i].Num() <= 0 )
+                if(blockDataTbl[i].Num() > 0)
                 {
-                    break;
+                    lastYIndex = i + 1;
                 }
-                else if(isEnmptyLine == true && blockDataTbl[i].Num() > 0)
-                {
-                    isEnmptyLine = true;
-                }
-                ++lastYIndex;
             }
             if(lastYIndex < blockDataTbl.Count)
             {
@@ -425,12 +416,11 @@ namespace LORNEREX
             DispNumY = 0;
             foreach (var dataList in blockDataTbl)
             {
-                // DispNumX is again set to the full row length, and a display cell at index 0 is
-                // never counted.
+                // DispNumX is one past the last displayed cell over all rows.
                 int checkIndex = dataList.List.FindLastIndex(x => (x.IsDisp() == true));
-                if(checkIndex > DispNumX)
+                if(checkIndex + 1 > DispNumX)
                 {
-                    DispNumX = dataList.List.Count;
+                    DispNumX = checkIndex + 1;
                 }
             }
             // DispNumY is one past the highest row that has a displayed cell, or 0 when none has
