@@ -1712,13 +1712,15 @@ namespace LORNEREX
         }
 
         /// <summary>
-        /// Loads the cell's record into blockData. If the cell has no entry, blockData keeps the
-        /// previous cell's record.
+        /// Loads the cell's record into blockData. If the cell has no entry, blockData starts as an
+        /// empty record.
         /// </summary>
         void GetEditBlockData(int x, int y)
         {
             if (blockDataList.ContainsKey(new Vector3(x, y)))
                 blockData = blockDataList[new Vector3(x, y)];
+            else
+                blockData = new BlockData(false);
         }
 
         /// <summary>
@@ -2652,7 +2654,7 @@ namespace LORNEREX
         }
 
         /// <summary>
-        /// Returns all models, clears every dictionary except decoBlockList, destroys the enemy
+        /// Returns all models, clears every dictionary, destroys the enemy
         /// HUDs and forgets the background. Run it before any stage load.
         /// </summary>
         private void InitEditData()
@@ -2660,6 +2662,7 @@ namespace LORNEREX
             ModelManager.Instance.ReturnAll();
 
             blockList.Clear();
+            decoBlockList.Clear();
             blockDataList.Clear();
 
             enemyModelList.Clear();
