@@ -2020,7 +2020,7 @@ namespace LORNEREX
         {
             if (decoBlockList.ContainsKey(pos))
             {
-                Destroy(decoBlockList[pos]);
+                decoBlockList[pos].GetComponent<ModelController>().Return();
                 decoBlockList.Remove(pos);
             }
             if (blockDataList.ContainsKey(pos))
@@ -2038,6 +2038,10 @@ namespace LORNEREX
         //すべてのブロックにwindの風をセット
         void ChangeWindAllDir( Vector2 dir )
         {
+            if (blockDataList.Count <= 0)
+            {
+                return;
+            }
             int maxX = Mathf.CeilToInt(blockDataList.Keys.ToArray().Max(c => c.x));
             int maxY = Mathf.CeilToInt(blockDataList.Keys.ToArray().Max(c => c.y));
             for (int i = 0; i <= maxX; i++)
@@ -2055,6 +2059,10 @@ namespace LORNEREX
         /// </summary>
         void ChangeWindAllPow( float power )
         {
+            if (blockDataList.Count <= 0)
+            {
+                return;
+            }
             int maxX = Mathf.CeilToInt(blockDataList.Keys.ToArray().Max(c => c.x));
             int maxY = Mathf.CeilToInt(blockDataList.Keys.ToArray().Max(c => c.y));
             for (int i = 0; i <= maxX; i++)
@@ -2524,6 +2532,7 @@ namespace LORNEREX
         {
             ModelManager.Instance.ReturnAll();
             blockList.Clear();
+            decoBlockList.Clear();
             foreach( var d in windList )
             {
                 Destroy( d.Value );
