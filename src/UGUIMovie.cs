@@ -166,6 +166,7 @@ namespace LORNEREX
 		public bool Stop()
 		{
 			if (IsPlaying()
+				|| IsPlayPause()
 				|| IsPlayEnd())
 			{
 				movieCtrl.Stop();
