@@ -31,7 +31,7 @@ namespace LORNEREX
         /// come back as either member.
         /// </summary>
         [Description("_01")] PLAYER_MIN = PLAYER_ENTRY_IN,
-        [Description("_12")] PLAYER_MAX = PLAYER_SKILL_DASH,
+        [Description("_12")] PLAYER_MAX = PLAYER_CLEAR,
         //============================
 
         // 보스 1 : 발렌틴
