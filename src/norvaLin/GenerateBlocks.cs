@@ -48,8 +48,8 @@ namespace norvaLin
                     // here mean the block's faces toward y + 1 and y - 1 when that neighbour is
                     // empty.
                     bool up = (blockArray[y, x] > 0) ? true : false;
-                    bool left = (up && (x > 0));
-                    bool right = (up && (x < block_w-1));
+                    bool left = (up && (x > 0) && (blockArray[y, x - 1] == 0));
+                    bool right = (up && (x < block_w-1) && (blockArray[y, x + 1] == 0));
                     bool bottom = (up && (y < block_h-1) && (blockArray[y + 1, x] == 0));
                     bool top = (up && (y > 0) && (blockArray[y - 1, x] == 0));
                     // Cells beyond the wind map keep 90 degrees.
