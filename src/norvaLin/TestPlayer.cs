@@ -58,6 +58,7 @@ namespace norvaLin
         private bool isLeft = false;
 
         private int inputKeys = 0;
+        private int pendingJumpKeys = 0;
         private enum InputKey : Int64
         {
             None        = 0,
@@ -203,7 +204,10 @@ namespace norvaLin
                 transform.localPosition = new Vector3(x, y, transform.localPosition.z);
             }
 
+            inputKeys |= pendingJumpKeys;
             Move();
+            pendingJumpKeys = 0;
+            inputKeys &= ~(int)(InputKey.VJump | InputKey.LJump | InputKey.RJump);
         }
 
         private bool IsGround()
@@ -304,6 +308,8 @@ namespace norvaLin
                     inputKeys |= (int)InputKey.VJump;
                 }
             }
+
+            pendingJumpKeys |= inputKeys & (int)(InputKey.VJump | InputKey.LJump | InputKey.RJump);
 
             //debug
             if (Input.GetKeyDown(KeyCode.Return))
