@@ -57,7 +57,7 @@ namespace norvaLin
         // Update is called once per frame
         void Update()
         {
-            scale += addScale;
+            scale += addScale * 60.0f * Time.deltaTime;
             gameObject.transform.localScale = Vector3.one * scale;
             // Reaching scale 1 ends the shot, giving its range.
             if (scale >= 1.0f)
