@@ -220,10 +220,10 @@ namespace LORNEREX
             if (this == null) return;
             if (isPause) return;
 
-            // Outside the GAME state, the move sound is stopped if its playback reports Removed.
+            // Outside the GAME state, the move sound is stopped while its playback is not Removed.
             if (StageManager.Instance.GetState() != StageManager.FSM_STATE.GAME)
             {
-                if (moveZSE.status == CriAtomExPlayback.Status.Removed)
+                if (moveZSE.status != CriAtomExPlayback.Status.Removed)
                 {
                     AudioManager.Instance.StopSE(moveZSE);
                 }

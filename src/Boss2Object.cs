@@ -233,8 +233,8 @@ namespace LORNEREX
             if (isPause)
                 return;
 
-            // Stops the movement SE once the stage has left GAME and the playback reports Removed.
-            if (StageManager.Instance.GetState() != StageManager.FSM_STATE.GAME && moveZSE.status == CriAtomExPlayback.Status.Removed)
+            // Stops the movement SE once the stage has left GAME while the playback is not Removed.
+            if (StageManager.Instance.GetState() != StageManager.FSM_STATE.GAME && moveZSE.status != CriAtomExPlayback.Status.Removed)
             {
                 AudioManager.Instance.StopSE(moveZSE);
             }

@@ -217,7 +217,7 @@ public class Boss4Object : BossObject, IPausableObject {
 		}
 		// ゲーム終了時にSEを止める
 		if( StageManager.Instance.GetState() != StageManager.FSM_STATE.GAME
-			&& moveZSE.status == CriAtomExPlayback.Status.Removed ){
+			&& moveZSE.status != CriAtomExPlayback.Status.Removed ){
 			AudioManager.Instance.StopSE( moveZSE );
 		}
 		switch( GetState() ){

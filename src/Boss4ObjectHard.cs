@@ -279,7 +279,7 @@ namespace LORNEREX
 
             // Checks the playback status before StopSE so move sounds are stopped once the stage
             // leaves the GAME state.
-            if(StageManager.Instance.GetState() != StageManager.FSM_STATE.GAME && moveZSE.status == CriAtomExPlayback.Status.Removed)
+            if(StageManager.Instance.GetState() != StageManager.FSM_STATE.GAME && moveZSE.status != CriAtomExPlayback.Status.Removed)
             {
                 AudioManager.Instance.StopSE(moveZSE);
             }

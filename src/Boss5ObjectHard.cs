@@ -574,7 +574,7 @@ namespace LORNEREX
             var stageStatus = Singleton<StageManager>.Instance.GetState();
             if (stageStatus != StageManager.FSM_STATE.GAME)
             {
-                if (moveZSE.status == CriAtomExPlayback.Status.Removed)
+                if (moveZSE.status != CriAtomExPlayback.Status.Removed)
                 {
                     AudioManager.Instance.StopSE(moveZSE);
                 }

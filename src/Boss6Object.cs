@@ -210,7 +210,7 @@ namespace LORNEREX
 
             // ゲーム中でなければSE停止
             if (Singleton<StageManager>.Instance.GetState() != StageManager.FSM_STATE.GAME
-                && moveZSE.status == CriAtomExPlayback.Status.Removed)
+                && moveZSE.status != CriAtomExPlayback.Status.Removed)
             {
                 AudioManager.Instance.StopSE(moveZSE);
             }
