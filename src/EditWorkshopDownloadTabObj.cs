@@ -127,7 +127,7 @@ namespace LORNEREX
             ScrollUpdate ( true );
             UpdateCommentTxt ();
             // Clears the flag that makes the next frame skip input after the confirm window opens.
-            jz = false;
+            isWaitSelectWindow = false;
         }
         void Update ()
         {
@@ -158,8 +158,8 @@ namespace LORNEREX
             else if ( !Singleton<SystemUIManager>.Instance.IsHideSelectWindow ()) {
                 return;
             }
-            else if ( jz ) {
-                jz = false;
+            else if ( isWaitSelectWindow ) {
+                isWaitSelectWindow = false;
                 return;
             }
             else if ( Singleton<SystemUIManager>.Instance.IsSelectDecideState ()) {
@@ -238,7 +238,7 @@ namespace LORNEREX
                                                 59, //Y
                                                 58, //N
                                                 true);
-            jz = true;
+            isWaitSelectWindow = true;
         }
 
         public override void MoveCursorUp ()

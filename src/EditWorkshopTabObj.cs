@@ -74,10 +74,11 @@ namespace LORNEREX
         public float targetPosV = 1.0f;
         public float sclollSpeed = 3;
         /// <summary>
-        /// Besides the two flags, this is also checked in IsGetItems. Every fetch path shown here
-        /// sets it to false.
+        /// Set while a confirm window is open and cleared on the first frame after it closes. Besides
+        /// the two flags, this is also checked in IsGetItems. Every fetch path shown here sets it to
+        /// false.
         /// </summary>
-        protected bool jz = false;
+        protected bool isWaitSelectWindow = false;
         #endregion Scroll
 
         #region Flag
@@ -234,7 +235,7 @@ namespace LORNEREX
         {
             // True while any fetch is queued or running. EditWorkshopUI uses this to block cancel
             // and tab switching.
-            return isGetItems || isRefresh ||jz;
+            return isGetItems || isRefresh ||isWaitSelectWindow;
         }
 
         protected IEnumerator GetWorkshopSubscribedItems()
@@ -275,7 +276,7 @@ namespace LORNEREX
                 selIdx = 0;
                 ScrollUpdate(true);
                 UpdateCommentTxt();
-                jz = false;
+                isWaitSelectWindow = false;
 
                 SystemUIManager.Instance.SetConnectingDisp(false);
                 isGetItems = false;
@@ -361,7 +362,7 @@ namespace LORNEREX
                 selIdx = 0;
                 ScrollUpdate(true);
                 UpdateCommentTxt();
-                jz = false;
+                isWaitSelectWindow = false;
 
                 SystemUIManager.Instance.SetConnectingDisp(false);
                 isGetItems = false;
@@ -516,7 +517,7 @@ namespace LORNEREX
                 selIdx = 0;
                 ScrollUpdate(true);
                 UpdateCommentTxt();
-                jz = false;
+                isWaitSelectWindow = false;
 
                 SystemUIManager.Instance.SetConnectingDisp(false);
                 isGetItems = false;
@@ -550,7 +551,7 @@ namespace LORNEREX
 
             // The error branch never resets rowNum or selIdx, and never calls UpdateCommentTxt.
             isGetItems = false;
-            jz = false;
+            isWaitSelectWindow = false;
 
             // 入力受付シーケンスを開始
             InputManager.Instance.SetIsButtonSettingMenu(true);
