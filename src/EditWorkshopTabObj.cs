@@ -473,6 +473,11 @@ namespace LORNEREX
 
                     // UGCのステージデータをインストール
                     yield return InstallUGCFile(data.publishedFileId);
+                    if (!CSteamWorkshop.Instance.IsDownloadItem())
+                    {
+                        isTimeover = true;
+                        break;
+                    }
                     // パス部分を取得
                     data.path = CSteamWorkshop.Instance.GetListOfSubscribedItemsPath(data.publishedFileId);
 
@@ -573,9 +578,15 @@ namespace LORNEREX
             CSteamWorkshop.Instance.DownloadItem(fileId);
 
             // Polls a single global flag. Items are installed one at a time, so the flag refers to
-            // the latest request.
+            // the latest request. Gives up once the timeout is reached; the flag then stays false.
+            timeoutTimer = 0.0f;
             while (!CSteamWorkshop.Instance.IsDownloadItem())
             {
+                timeoutTimer += Time.deltaTime;
+                if (timeoutTime < timeoutTimer)
+                {
+                    yield break;
+                }
                 yield return null;
             }
         }

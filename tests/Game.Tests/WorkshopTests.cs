@@ -1,7 +1,9 @@
 // The stage editor's Workshop requests through the CSteamWorkshop that Mother makes and the Steam stand-in, polled
 // frame by frame the way the workshop tabs poll them.
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using LORNEREX;
 using Steamworks;
 using UnityEngine;
@@ -66,7 +68,36 @@ namespace Game.Tests
             }
         }
 
-        // The tabs poll details and downloads without a time-out: a request that fails must still end.
+        // The download tab's fetch, started as its Update starts it, when the Steam client goes away while an item
+        // downloads: the download's result never comes, and the fetch gives up after its time-out.
+        [Fact]
+        public void AFetchWhoseDownloadNeverEndsGivesUpAfterTheTimeout()
+        {
+            using (var run = new GameRun())
+            {
+                WriteItem(run, 100, "Low Stage", "Alice", 1, 3, "{\"stage\":100}");
+                run.Boot();
+                run.StepUntil(() => Mother.Instance.CurrentSceneName() == "SceneWorld" && !InputManager.Instance.disableSoftReset);
+                CSteamWorkshop ws = CSteamWorkshop.Instance;
+                // The connecting indicator that share_ui's prefab gives SystemUIManager.
+                var connecting = new GameObject("ConnectingUI").AddComponent<ConnectingUI>();
+                typeof(ConnectingUI).GetField("connectingParts", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(connecting, new GameObject("parts"));
+                typeof(SystemUIManager).GetField("connectingUI", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(SystemUIManager.Instance, connecting);
+                ws.DownloadItem(new PublishedFileId_t(100));
+                run.StepUntil(ws.IsDownloadItem);
+
+                var tab = new GameObject("WorkshopTab").AddComponent<EditWorkshopDownloadTabObj>();
+                MethodInfo fetch = typeof(EditWorkshopTabObj).GetMethod("GetWorkshopItems", BindingFlags.Instance | BindingFlags.NonPublic);
+                tab.StartCoroutine((IEnumerator)fetch.Invoke(tab, new object[] { EUGCQuery.k_EUGCQuery_RankedByVote }));
+                run.StepUntil(() => !ws.IsDownloadItem());  // the fetch has asked for the item
+                SteamAPI.Shutdown();
+                Assert.True(SystemUIManager.Instance.IsConnectingDisp());
+                run.StepUntil(() => !SystemUIManager.Instance.IsConnectingDisp(), 61 * 60);
+                Assert.False(ws.IsDownloadItem());
+            }
+        }
+
+        // The tabs poll details and downloads: a request that fails must end at once, not at the time-out.
         [Fact]
         public void RequestsForAMissingItemOrWithoutSteamStillEnd()
         {
